@@ -3,7 +3,6 @@ using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.MefExtensions.Modularity;
 using Client.Infrastructure;
-using Client.Infrastructure.Common;
 
 namespace Client.Communication.Rest
 {

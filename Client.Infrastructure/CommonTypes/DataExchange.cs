@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 
 namespace CommonTypes.DataExchange
 {
@@ -11,10 +12,15 @@ namespace CommonTypes.DataExchange
         public string Message { get; set; }
     }
 
+    /// <summary>A data contract: REST responses derive from it.</summary>
+    [DataContract]
     public class ResultType
     {
+        [DataMember]
         public string Id { get; set; }
+        [DataMember]
         public bool Success { get; set; }
+        [DataMember]
         public string Message { get; set; }
     }
 

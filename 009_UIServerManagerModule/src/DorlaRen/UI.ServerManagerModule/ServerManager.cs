@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using Client.Infrastructure.DataModel;
-using Client.Infrastructure.Interactivity;
 using Client.Infrastructure.Services;
 using Client.UI.ServerManagerModule.Resources;
 using Microsoft.Practices.Prism.Events;

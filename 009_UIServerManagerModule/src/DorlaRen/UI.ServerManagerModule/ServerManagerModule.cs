@@ -4,7 +4,6 @@ using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.Logging;
 using Client.Infrastructure.Services;
-using Client.Infrastructure.Interactivity;
 using Client.UI.ServerManagerModule.Resources;
 using Client.UI.ServerManagerModule;
 

@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using System.Windows.Controls;
 using System.Windows;
 using SE_UIControls;
-using Client.Infrastructure.Navigation;
 using Client.UI.ConnectModule.ViewModels;
 using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.Prism.ViewModel;
@@ -16,6 +15,13 @@ namespace Client.UI.ConnectModule.Views
     public ConnectMenuView()
     {
       InitializeComponent();
+    }
+
+    [Import(AllowRecomposition = false)]
+    public ConnectViewModel ViewModel
+    {
+      get { return this.DataContext as ConnectViewModel; }
+      set { this.DataContext = value; }
     }
   }
 }

@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using System.Windows.Controls;
 using System.Windows;
 using SE_UIControls;
-using Client.Infrastructure.Navigation;
 using Client.UI.ConnectModule.ViewModels;
 using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.Prism.ViewModel;

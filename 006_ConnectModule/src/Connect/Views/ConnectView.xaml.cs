@@ -1,5 +1,7 @@
 #region Header
 
+using System;
+using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Windows.Controls;
 using Client.UI.ConnectModule.ViewModels;
@@ -7,7 +9,6 @@ using Microsoft.Practices.ServiceLocation;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Prism.Logging;
 using System.Windows;
-using Client.Infrastructure.Navigation;
 using Microsoft.Practices.Prism.Events;
 
 #endregion
@@ -28,8 +29,26 @@ namespace Client.UI.ConnectModule.Views
     public ConnectView(ILoggerFacade logger)
     {
       InitializeComponent();
+      DataContextChanged += (s, e) => ViewModel.ConnectData.PropertyChanged += ConnectDataChanged;
 
       logger.Log("ConnectView - View Initialize", Category.Info, Priority.Medium);
+    }
+
+    // The password box has no bindable password: keep it and the view model's in step both ways
+    private void PasswordChanged(object sender, RoutedEventArgs e)
+    {
+      if (ViewModel.ConnectData.Password != txtPassword.Password)
+        ViewModel.ConnectData.Password = txtPassword.Password;
+    }
+
+    private void ConnectDataChanged(object sender, PropertyChangedEventArgs e)
+    {
+      if (e.PropertyName == "Password")
+        Dispatcher.BeginInvoke(new Action(() =>
+        {
+          if (txtPassword.Password != ViewModel.ConnectData.Password)
+            txtPassword.Password = ViewModel.ConnectData.Password ?? "";
+        }));
     }
 
     private void ProfileChanged(object sender, SelectionChangedEventArgs e)

@@ -17,6 +17,7 @@ namespace Client.UI.ConnectModule.Model
     {
       AvailableProtocols = new Dictionary<string, ProtocolType>();
       AvailableProtocols.Add("SOAP", ProtocolType.SOAP);
+      AvailableProtocols.Add("REST", ProtocolType.REST);
 
       if (AvailableProtocols.ContainsKey("SOAP"))
       {

@@ -453,7 +453,7 @@ namespace Client.UI.ConnectModule.ViewModels
                         List<ErrorResultType> errorList = null;
                         List<string> rootList = new List<string>();
                         rootList.Add(string.Empty);
-                        status = this.Services.GetContainerItems(connectRef, rootList, ref container, ref errorList);
+                        status = this.Services.GetContainerItems(connectRef, rootList, out container, out errorList);
                         Logger.Log(string.Format("Case 1 - Get root container items, status: {0}, error list count: {1} container list count:{2}", StatusCode.GetStatusCodeString(status), errorList.Count, container.Count), Category.Info, Priority.Medium);
                         if (status == 0 && container.Count == 1 && errorList.Count == 0)
                         {
@@ -468,7 +468,7 @@ namespace Client.UI.ConnectModule.ViewModels
                         List<ErrorResultType> errorList = null;
                         List<string> rootList = new List<string>();
                         rootList.Add(doConnectParameters.Config.RootContainerId);
-                        status = this.Services.GetContainerItems(connectRef, rootList, ref container, ref errorList);
+                        status = this.Services.GetContainerItems(connectRef, rootList, out container, out errorList);
                         Logger.Log(string.Format("Case 2 - Get root container items, status: {0}, error list count: {1} container list count:{2}", StatusCode.GetStatusCodeString(status), errorList.Count, container.Count), Category.Info, Priority.Medium);
                         if (status == 0 && container.Count == 1 && errorList.Count == 0)
                         {

@@ -77,6 +77,12 @@ namespace Client.Tests
         }
     }
 
+    /// <summary>The classes that talk to the stand-in server share it, one after the other.</summary>
+    [Xunit.CollectionDefinition("EwsServer")]
+    public class ServerCollection : Xunit.ICollectionFixture<ServerFixture>
+    {
+    }
+
     /// <summary>The stand-in EWS server on free localhost ports: one open, one with Basic authentication.</summary>
     public class ServerFixture : IDisposable
     {

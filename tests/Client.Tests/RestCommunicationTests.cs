@@ -8,7 +8,8 @@ using Xunit;
 namespace Client.Tests
 {
     /// <summary>The REST paths that run here: SetValue and Basic authentication don't under Mono.</summary>
-    public class RestCommunicationTests : IClassFixture<ServerFixture>
+    [Collection("EwsServer")]
+    public class RestCommunicationTests
     {
         private readonly IClientCommunication _Communication;
         private readonly string _ConnectRef;

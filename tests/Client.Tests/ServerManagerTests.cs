@@ -6,7 +6,8 @@ using Xunit;
 
 namespace Client.Tests
 {
-    public class ServerManagerTests : IClassFixture<ServerFixture>
+    [Collection("EwsServer")]
+    public class ServerManagerTests
     {
         private readonly ServerFixture _Fixture;
 

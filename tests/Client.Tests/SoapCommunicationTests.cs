@@ -8,7 +8,8 @@ using Xunit;
 
 namespace Client.Tests
 {
-    public class SoapCommunicationTests : IClassFixture<ServerFixture>
+    [Collection("EwsServer")]
+    public class SoapCommunicationTests
     {
         private readonly ServerFixture _Fixture;
         private readonly Composition _Composition = new Composition();

@@ -663,7 +663,7 @@ namespace Client.UI.CommonAlarmModule.ViewModels
             {
                 Task.Factory.StartNew(() =>
                     {
-                        AcknowledgeAlarmEvent();
+                        AcknowledgeAlarmEvent(serverRef);
                     });
             }
             
@@ -694,7 +694,7 @@ namespace Client.UI.CommonAlarmModule.ViewModels
         {
             List<string> alarmTypes = new List<string>();
 
-            int status = ClientCommunication.GetAlarmEventTypes(server.ServerRef, ref alarmTypes);
+            int status = ClientCommunication.GetAlarmEventTypes(server.ServerRef, out alarmTypes);
 
             if (status != (int)ResultCodes.Success)
             {
@@ -828,9 +828,33 @@ namespace Client.UI.CommonAlarmModule.ViewModels
             }
         }
 
-        private void AcknowledgeAlarmEvent()
+        private void AcknowledgeAlarmEvent(string serverRef)
         {
             Logger.Log("CommonAlarmViewModel - AcknowledgeAlarmEvent", Category.Warn, Priority.Medium);
+
+            // The event id is the selected alarm's key in the index: its properties belong to the UI thread
+            List<string> alarmIds = new List<string>();
+            lock (AlarmManager.AlarmDataIndex)
+            {
+                foreach (KeyValuePair<string, AlarmEventPointExtended> entry in AlarmManager.AlarmDataIndex)
+                {
+                    if (entry.Value == AlarmManager.SelectedAlarmData)
+                    {
+                        alarmIds.Add(entry.Key);
+                    }
+                }
+            }
+
+            List<ResultType> results;
+            int status = ClientCommunication.AcknowledgeAlarmEvent(serverRef, alarmIds, out results);
+            foreach (ResultType result in results)
+            {
+                Logger.Log(string.Format("CommonAlarmViewModel - Acknowledge alarm event {0}: {1} {2}", result.Id, result.Success ? "acknowledged" : "failed", result.Message), Category.Info, Priority.Medium);
+            }
+            if (status != (int)ResultCodes.Success)
+            {
+                Logger.Log(string.Format("CommonAlarmViewModel - AcknowledgeAlarmEvent failed: {0}, {1}", serverRef, status), Category.Exception, Priority.Low);
+            }
         }
 
         #endregion

@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Client.Infrastructure.DataModel;
+using Client.UI.CommonAlarmModule.Model;
+using Client.UI.CommonAlarmModule.ViewModels;
+using CommonTypes.DataExchange;
+using Xunit;
+
+namespace Client.Tests
+{
+    [Collection("EwsServer")]
+    public class CommonAlarmTests
+    {
+        private readonly ServerFixture _Fixture;
+
+        public CommonAlarmTests(ServerFixture fixture)
+        {
+            _Fixture = fixture;
+        }
+
+        [Fact]
+        public void AlarmTypeExistsPerServer()
+        {
+            CommonAlarmManager manager = new CommonAlarmManager();
+            manager.ServerList.Add(new ServerDataTypes { ServerRef = "A", Types = new List<string> { "Temperature" } });
+            manager.ServerList.Add(new ServerDataTypes { ServerRef = "B", Types = new List<string> { "Equipment" } });
+
+            Assert.True(manager.AlarmTypeExists("A", "Temperature"));
+            Assert.False(manager.AlarmTypeExists("A", "Equipment"));
+            Assert.False(manager.AlarmTypeExists("C", "Temperature"));
+        }
+
+        [Fact]
+        public void AcknowledgeCommandAcknowledgesTheSelectedAlarm()
+        {
+            Composition composition = new Composition(typeof(CommonAlarmViewModel));
+            string connectRef = composition.Connect(_Fixture.Server.SoapAddress, ProtocolType.SOAP);
+            CommonAlarmViewModel viewModel = composition.Container.GetExportedValue<CommonAlarmViewModel>();
+            AlarmEventPointExtended alarm = new AlarmEventPointExtended { EventID = "AE1", ServerReference = connectRef };
+            viewModel.AlarmManager.AlarmDataIndex.Add("AE1", alarm);
+            viewModel.AlarmManager.AlarmDataList.Add(alarm);
+            viewModel.AlarmManager.SelectedAlarmData = alarm;
+
+            viewModel.AcknowledgeCommand.Execute(connectRef);
+
+            AlarmResponseStatusType status;
+            List<AlarmEventsType> alarms = null;
+            for (int i = 0; i < 50 && !composition.Logger.Entries.Any(e => e.Contains("AE1")); i++) Thread.Sleep(100);
+            composition.Communication.GetAlarmEvents(connectRef, new AlarmEventsParameter(), null, out status, out alarms);
+            viewModel.ClosingCommand.Execute(null);
+            Assert.Equal(2, alarms.Single(a => a.ID == "AE1").State);
+            Assert.Contains("CommonAlarmViewModel - Acknowledge alarm event AE1: acknowledged ", composition.Logger.Entries);
+        }
+    }
+}

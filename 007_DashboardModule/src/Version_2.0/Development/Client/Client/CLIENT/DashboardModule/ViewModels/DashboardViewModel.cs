@@ -10,7 +10,6 @@ using Client.Infrastructure;
 using Client.Infrastructure.Constants;
 using Client.Infrastructure.DataModel;
 using Client.Infrastructure.Services;
-using Client.Infrastructure.Repositories;
 using Client.Infrastructure.Converter;
 
 using CommonTypes.DataExchange;

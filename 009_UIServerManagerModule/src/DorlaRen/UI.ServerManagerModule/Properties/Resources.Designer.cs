@@ -1,4 +1,4 @@
-namespace Client.Client.UI.ServerManagerModule.Properties {
+namespace Client.UI.ServerManagerModule.Properties {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>

@@ -21,7 +21,13 @@ namespace Client.Tests
             ApplicationCommands.StartConnectionCommand.RegisterCommand(new DelegateCommand<object>(profile => Started.Add((ServerProfile)profile)));
             _Module = new global::Client.ClientHTTPManagementInterface.ClientHTTPManagementInterface(new ListLogger());
             _Module.Initialize();
-            Thread.Sleep(500);
+            // listening once it answers (404 for the root)
+            for (int i = 0; i < 50; i++)
+            {
+                try { new WebClient().DownloadString("http://localhost:12000/"); }
+                catch (WebException ex) { if (ex.Response != null) break; }
+                Thread.Sleep(100);
+            }
         }
 
         public void Dispose()

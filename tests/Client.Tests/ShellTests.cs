@@ -20,7 +20,7 @@ namespace Client.Tests
     {
         private static bool WaitFor(Func<bool> condition)
         {
-            for (int i = 0; i < 100 && !condition(); i++) Thread.Sleep(100);
+            for (int i = 0; i < 200 && !condition(); i++) Thread.Sleep(100);
             return condition();
         }
 

@@ -8,41 +8,23 @@ namespace Microsoft.Practices.Prism.Commands
     public class DelegateCommand<T> : ICommand
     {
         private readonly Action<T> _ExecuteMethod;
-        private readonly Func<T, bool> _CanExecuteMethod;
 
         public DelegateCommand(Action<T> executeMethod)
-            : this(executeMethod, null)
-        {
-        }
-
-        public DelegateCommand(Action<T> executeMethod, Func<T, bool> canExecuteMethod)
         {
             if (executeMethod == null) throw new ArgumentNullException("executeMethod");
             _ExecuteMethod = executeMethod;
-            _CanExecuteMethod = canExecuteMethod;
         }
 
         public event EventHandler CanExecuteChanged;
-
-        public bool CanExecute(T parameter)
-        {
-            return _CanExecuteMethod == null || _CanExecuteMethod(parameter);
-        }
 
         public void Execute(T parameter)
         {
             _ExecuteMethod(parameter);
         }
 
-        public void RaiseCanExecuteChanged()
-        {
-            EventHandler handler = CanExecuteChanged;
-            if (handler != null) handler(this, EventArgs.Empty);
-        }
-
         bool ICommand.CanExecute(object parameter)
         {
-            return CanExecute((T)parameter);
+            return true;
         }
 
         void ICommand.Execute(object parameter)

@@ -59,11 +59,6 @@ namespace Microsoft.Practices.Prism.MefExtensions
             return exports[0].Value;
         }
 
-        public object GetService(Type serviceType)
-        {
-            return GetInstance(serviceType, null);
-        }
-
         public TService GetInstance<TService>()
         {
             return (TService)GetInstance(typeof(TService), null);

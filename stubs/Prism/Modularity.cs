@@ -20,8 +20,6 @@ namespace Microsoft.Practices.Prism.Modularity
     {
         public string ModuleName { get; set; }
 
-        public string ModuleType { get; set; }
-
         /// <summary>File of the module's assembly, relative to the application's folder.</summary>
         public string Ref { get; set; }
     }
@@ -43,7 +41,6 @@ namespace Microsoft.Practices.Prism.Modularity
                 return section.SelectNodes("module").Cast<XmlElement>().Select(module => new ModuleInfo
                 {
                     ModuleName = module.GetAttribute("moduleName"),
-                    ModuleType = module.GetAttribute("moduleType"),
                     Ref = module.GetAttribute("assemblyFile")
                 }).ToList();
             }

@@ -161,8 +161,6 @@ namespace Microsoft.Practices.Prism.Regions
         IRegion this[string regionName] { get; }
 
         void Add(IRegion region);
-
-        bool ContainsRegionWithName(string regionName);
     }
 
     public interface IRegionManager
@@ -267,11 +265,6 @@ namespace Microsoft.Practices.Prism.Regions
                 {
                     viewTypes.ForEach(viewType => AddRegisteredView(region, viewType));
                 }
-            }
-
-            public bool ContainsRegionWithName(string regionName)
-            {
-                return _Regions.ContainsKey(regionName);
             }
 
             public void RegisterView(string regionName, Type viewType)

@@ -3,7 +3,7 @@ using System;
 
 namespace Microsoft.Practices.ServiceLocation
 {
-    public interface IServiceLocator : IServiceProvider
+    public interface IServiceLocator
     {
         object GetInstance(Type serviceType, string key);
 

@@ -1,12 +1,11 @@
 // Stand-in for Prism 4's Microsoft.Practices.Prism.UriQuery: the query part of a navigation target.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 
 namespace Microsoft.Practices.Prism
 {
-    public class UriQuery : IEnumerable<KeyValuePair<string, string>>
+    public class UriQuery
     {
         private readonly List<KeyValuePair<string, string>> _Entries = new List<KeyValuePair<string, string>>();
 
@@ -38,16 +37,6 @@ namespace Microsoft.Practices.Prism
         public void Add(string name, string value)
         {
             _Entries.Add(new KeyValuePair<string, string>(name, value));
-        }
-
-        public IEnumerator<KeyValuePair<string, string>> GetEnumerator()
-        {
-            return _Entries.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
         }
 
         public override string ToString()

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.Composition;
 using Microsoft.Practices.Prism.Logging;
 
 namespace Client.Shell.Tools

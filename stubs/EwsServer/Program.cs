@@ -5,7 +5,6 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Web;
 using System.Text;
-using Client.Communication.Rest.Services;
 using Client.Communication.Soap.Services;
 
 namespace EwsServer
@@ -33,7 +32,7 @@ namespace EwsServer
             _SoapHost.Open();
 
             _RestHost = new WebServiceHost(new RestService(model, authentication), new Uri(RestAddress));
-            _RestHost.AddServiceEndpoint(typeof(IRestService), new WebHttpBinding(), "");
+            _RestHost.AddServiceEndpoint(typeof(IEwsRestService), new WebHttpBinding(), "");
             _RestHost.Open();
         }
 

@@ -1,7 +1,9 @@
-// Stand-in EWS server: its REST endpoint (IRestService of Client.Communication.Rest) over the EwsModel.
+// Stand-in EWS server: its REST endpoint (the routes of IRestService of Client.Communication.Rest) over the EwsModel.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
+using System.Runtime.Serialization.Json;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using Client.Communication.Rest.Services;
@@ -9,8 +11,81 @@ using CommonTypes.DataExchange;
 
 namespace EwsServer
 {
+    /// <summary>
+    /// The routes of the client's IRestService on the server side: there "container/{id}" and
+    /// "container/{id}?property={property}" (and the same for the items) are two operations a host can't
+    /// tell apart, here each is one operation that answers the item, or the property when one is asked for.
+    /// </summary>
+    [ServiceContract(Name = "RestWebServices")]
+    public interface IEwsRestService
+    {
+        [OperationContract]
+        [WebGet(UriTemplate = "container/{id}?property={property}")]
+        Stream json_GetContainer(string id, string property);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "valueitem/{id}?property={property}")]
+        Stream json_GetValueItem(string id, string property);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "alarmitem/{id}?property={property}")]
+        Stream json_GetAlarmItem(string id, string property);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "historyitem/{id}?property={property}")]
+        Stream json_GetHistoryItem(string id, string property);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "/info", ResponseFormat = WebMessageFormat.Json)]
+        WebServiceInformationResponse json_GetWebServiceInfo();
+
+        [OperationContract]
+        [WebGet(UriTemplate = "container", ResponseFormat = WebMessageFormat.Json)]
+        ContainerItemResponse json_GetRootContainer();
+
+        [OperationContract]
+        [WebGet(UriTemplate = "value/{id}", ResponseFormat = WebMessageFormat.Json)]
+        ValueResponse json_GetValue(string id);
+
+        [OperationContract]
+        [WebInvoke(Method = "PUT", UriTemplate = "value/{id}", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        SetValueResponse json_SetValue(string id, SetValueRequest value);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "history/{id}?from={timeForm}&to={timeTo}", ResponseFormat = WebMessageFormat.Json)]
+        HistoryResponse json_GetHistory(string id, DateTime timeForm, DateTime timeTo);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "history/page/{reference}", ResponseFormat = WebMessageFormat.Json)]
+        HistoryResponse json_GetHistory_paging(string reference);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "alarmevents?from={prioFrom}&to={prioTo}&types={type}", ResponseFormat = WebMessageFormat.Json)]
+        AlarmEventsResponse json_GetAlarmEvents(int prioFrom, int prioTo, string type);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "updatedalarmevents?from={prioFrom}&to={prioTo}&types={type}&last={time}", ResponseFormat = WebMessageFormat.Json)]
+        UpdatedAlarmEventsResponse json_GetUpdatedAlarmEvents(int prioFrom, int prioTo, string type, string time);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "alarmevents/page/{reference}", ResponseFormat = WebMessageFormat.Json)]
+        AlarmEventsResponse json_GetAlarmEvents_paging(string reference);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "updatedalarmevents/page/{reference}", ResponseFormat = WebMessageFormat.Json)]
+        UpdatedAlarmEventsResponse json_GetUpdatedAlarmEvents_paging(string reference);
+
+        [OperationContract]
+        [WebGet(UriTemplate = "alarmeventtypes", ResponseFormat = WebMessageFormat.Json)]
+        AlarmEventTypesResponse json_GetAlarmEventTypes();
+
+        [OperationContract]
+        [WebInvoke(Method = "PUT", UriTemplate = "acknowledgealarmevent/{id}", ResponseFormat = WebMessageFormat.Json)]
+        AcknowledgeAlarmEventResponse json_AcknowledgeAlarmEvent(string id);
+    }
+
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
-    public class RestService : IRestService
+    public class RestService : IEwsRestService
     {
         private readonly EwsModel _Model;
         private readonly BasicAuthentication _Authentication;
@@ -21,24 +96,24 @@ namespace EwsServer
             _Authentication = authentication;
         }
 
-        public PropertyResponse json_GetResourceProperty_containerItem(string id, string property)
+        public Stream json_GetContainer(string id, string property)
         {
-            return Property(_Model.GetContainer(id), property);
+            return property == null ? Json(GetContainer(id)) : Json(Property(_Model.GetContainer(id), property));
         }
 
-        public PropertyResponse json_GetResourceProperty_valueItem(string id, string property)
+        public Stream json_GetValueItem(string id, string property)
         {
-            return Property(_Model.GetValueItem(id), property);
+            return property == null ? Json(GetValueItem(id)) : Json(Property(_Model.GetValueItem(id), property));
         }
 
-        public PropertyResponse json_GetResourceProperty_alarmItem(string id, string property)
+        public Stream json_GetAlarmItem(string id, string property)
         {
-            return Property(_Model.GetAlarmItem(id), property);
+            return property == null ? Json(GetAlarmItem(id)) : Json(Property(_Model.GetAlarmItem(id), property));
         }
 
-        public PropertyResponse json_GetResourceProperty_historyItem(string id, string property)
+        public Stream json_GetHistoryItem(string id, string property)
         {
-            return Property(_Model.GetHistoryItem(id), property);
+            return property == null ? Json(GetHistoryItem(id)) : Json(Property(_Model.GetHistoryItem(id), property));
         }
 
         public WebServiceInformationResponse json_GetWebServiceInfo()
@@ -55,7 +130,7 @@ namespace EwsServer
             };
         }
 
-        public ContainerItemResponse json_GetContainer(string id)
+        private ContainerItemResponse GetContainer(string id)
         {
             if (!Authorized()) return null;
             ContainerItemType container = _Model.GetContainer(id);
@@ -64,24 +139,24 @@ namespace EwsServer
 
         public ContainerItemResponse json_GetRootContainer()
         {
-            return json_GetContainer("");
+            return GetContainer("");
         }
 
-        public ValueItemResponse json_GetValueItem(string id)
+        private ValueItemResponse GetValueItem(string id)
         {
             if (!Authorized()) return null;
             ValueItemType item = _Model.GetValueItem(id);
             return new ValueItemResponse { Item = item, Error = item == null ? Error(id, "Unknown value item") : null };
         }
 
-        public AlarmItemResponse json_GetAlarmItem(string id)
+        private AlarmItemResponse GetAlarmItem(string id)
         {
             if (!Authorized()) return null;
             AlarmItemType item = _Model.GetAlarmItem(id);
             return new AlarmItemResponse { Item = item, Error = item == null ? Error(id, "Unknown alarm item") : null };
         }
 
-        public HistoryItemResponse json_GetHistoryItem(string id)
+        private HistoryItemResponse GetHistoryItem(string id)
         {
             if (!Authorized()) return null;
             HistoryItemType item = _Model.GetHistoryItem(id);
@@ -171,6 +246,15 @@ namespace EwsServer
             if (!Authorized()) return null;
             var member = item == null ? null : item.GetType().GetProperty(property ?? "");
             return new PropertyResponse { Name = property, Value = member == null ? null : Convert.ToString(member.GetValue(item, null)) };
+        }
+
+        private static Stream Json<T>(T response)
+        {
+            MemoryStream stream = new MemoryStream();
+            new DataContractJsonSerializer(typeof(T)).WriteObject(stream, response);
+            stream.Position = 0;
+            WebOperationContext.Current.OutgoingResponse.ContentType = "application/json; charset=utf-8";
+            return stream;
         }
 
         private static ErrorResultType Error(string id, string message)

@@ -42,6 +42,22 @@ namespace Client.Tests
         }
 
         [Fact]
+        public void ContainerAndItemsBelowTheRoot()
+        {
+            List<ContainerItemType> containers;
+            List<ErrorResultType> errors;
+            ArrayOfItemType items;
+
+            Assert.Equal(0, _Communication.GetContainerItems(_ConnectRef, new List<string> { "B1" }, out containers, out errors));
+            Assert.Equal(new[] { "B1.Temp", "B1.Setpoint" }, containers.Single().Items.ValueItems.Select(v => v.Id));
+            Assert.Equal(0, _Communication.GetItems(_ConnectRef, new List<string> { "B1.Temp", "B1.Temp.Log", "B1.Temp.High", "B9.None" }, out items, out errors));
+            Assert.Equal("21.5", items.ValueItems.Single().Value);
+            Assert.Equal("B1.Temp.Log", items.HistoryItems.Single().Id);
+            Assert.Equal("B1.Temp.High", items.AlarmItems.Single().Id);
+            Assert.Equal("B9.None", errors.Single().Id);
+        }
+
+        [Fact]
         public void AlarmEventsAcknowledgeAndTypes()
         {
             AlarmResponseStatusType status;

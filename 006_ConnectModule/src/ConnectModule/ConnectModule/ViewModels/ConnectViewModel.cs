@@ -661,6 +661,7 @@ namespace Client.UI.ConnectModule.ViewModels
         {
             Logger.Log("ConnectUIModule - Connect from extern", Category.Info, Priority.Medium);
             SelectProfile(connection);
+            this.ConnectData.SelectedProfileName = connection.Name;
             this.Connect(new object());
         }
         #endregion

@@ -6,6 +6,7 @@ using Microsoft.Practices.Prism.MefExtensions.Modularity;
 
 using Client.Infrastructure.Services;
 using Client.UI.DashboardModule.Views;
+using Client.UI.DashboardModule.ViewModels;
 using Microsoft.Practices.ServiceLocation;
 
 namespace Client.UI.DashboardModule
@@ -26,6 +27,7 @@ namespace Client.UI.DashboardModule
         public void Initialize()
         {
             Logger.Log("DashboardModule - Initialize", Category.Info, Priority.Medium);
+            ServiceLocator.Current.GetInstance<DashboardViewModel>();
             AddToolbarEntry();
         }        
 

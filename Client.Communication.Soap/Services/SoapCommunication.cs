@@ -212,7 +212,7 @@ namespace Client.Communication.Soap.Services
 
         public int GetWebServiceInformation(string connectRef, out EwsServerInfo info)
         {
-            info = new EwsServerInfo();
+            info = null;
 
             try
             {

@@ -17,6 +17,7 @@ namespace Client.Tests
 
             AboutBoxInfo.AssemblyDetails infrastructure = info.AssembliesInfosStruct.Single(a => a.assemblyName == "Client.Infrastructure");
             Assert.Equal(typeof(ViewModelBase).Assembly.GetName().Version.ToString(), infrastructure.version);
+            Assert.Equal(typeof(FactAttribute).Assembly.GetName().Version.ToString(), info.AssembliesInfosStruct.Single(a => a.assemblyName == "xunit.core").version);
             Assert.Contains(info.AssembliesInfosStruct, a => a.assemblyName == "Microsoft.Practices.Prism");
             string[] gac = AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GlobalAssemblyCache).Select(a => a.GetName().Name).ToArray();
             Assert.NotEmpty(gac);

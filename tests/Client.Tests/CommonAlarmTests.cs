@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Client.Infrastructure.DataModel;
+using Client.Infrastructure.Services;
 using Client.UI.CommonAlarmModule.Model;
 using Client.UI.CommonAlarmModule.ViewModels;
 using CommonTypes.DataExchange;
@@ -51,6 +52,44 @@ namespace Client.Tests
             viewModel.ClosingCommand.Execute(null);
             Assert.Equal(2, alarms.Single(a => a.ID == "AE1").State);
             Assert.Contains("CommonAlarmViewModel - Acknowledge alarm event AE1: acknowledged ", composition.Logger.Entries);
+        }
+
+        [Fact]
+        public void FilterWithAPriorityThatIsNoNumberTakesItsDefault()
+        {
+            CommonAlarmViewModel viewModel = new Composition(typeof(CommonAlarmViewModel)).Container.GetExportedValue<CommonAlarmViewModel>();
+            viewModel.FilterOptions.PriorityFrom = "low";
+
+            viewModel.FilterCommand.Execute(null);
+
+            Thread.Sleep(200); // the registration worker that the view model starts ends first
+            viewModel.ClosingCommand.Execute(null);
+            Assert.Equal("0", viewModel.FilterOptions.PriorityFrom);
+        }
+
+        [Fact]
+        public void ConnectEventsWhileAServerRegistersAreQueued()
+        {
+            Composition composition = new Composition(typeof(CommonAlarmViewModel));
+            IServerManager manager = composition.Container.GetExportedValue<IServerManager>();
+            CommonAlarmViewModel viewModel = composition.Container.GetExportedValue<CommonAlarmViewModel>();
+            int registering = 0;
+            viewModel.PropertyChanged += (sender, e) => { if (e.PropertyName == "IsUpdating" && viewModel.IsUpdating) Interlocked.Increment(ref registering); };
+            List<Connection> connections = new List<Connection>();
+            foreach (string name in new[] { "Plant", "Office" })
+            {
+                EwsServerInfo info;
+                string connectRef = composition.Connect(_Fixture.Server.SoapAddress, ProtocolType.SOAP);
+                composition.Communication.GetConnectionServerInfo(connectRef, out info);
+                connections.Add(new Connection(connectRef) { ServerInfo = info, ProfileName = name });
+            }
+
+            connections.ForEach(manager.SetConnection);
+
+            for (int i = 0; i < 50 && registering < 2; i++) Thread.Sleep(100);
+            Thread.Sleep(200);
+            viewModel.ClosingCommand.Execute(null);
+            Assert.Equal(2, registering);
         }
     }
 }

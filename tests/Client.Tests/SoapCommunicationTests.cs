@@ -32,6 +32,11 @@ namespace Client.Tests
             Assert.Equal(_Fixture.Server.SoapAddress, info.EndpointAddress);
             Assert.True(_Communication.IsSupportedOperation(_ConnectRef, "GetUpdatedAlarmEvents"));
             Assert.False(_Communication.IsSupportedOperation(_ConnectRef, "GetEnumerations"));
+
+            Assert.Equal(0, _Communication.GetWebServiceInformation(_ConnectRef, out info));
+            Assert.Equal(_Fixture.Server.SoapAddress, info.EndpointAddress);
+            // none for a connection the SOAP communication doesn't hold
+            Assert.Equal(-1, _Composition.Container.GetExportedValue<IClientSoapCommunication>().GetWebServiceInformation("unknown", out info));
         }
 
         [Fact]
@@ -147,6 +152,8 @@ namespace Client.Tests
             _Communication.GetAllConnectionReferences(out refs);
 
             Assert.DoesNotContain(_ConnectRef, refs);
+            // the reference is unknown now
+            Assert.Equal(-7, _Communication.Disconnect(_ConnectRef));
         }
 
         [Fact]

@@ -81,9 +81,10 @@ namespace Client.ClientHTTPManagementInterface
 				Logger.Log("ClientHTTPManagementInterface: Listener ThreadAbortException. This is fine though :)", Category.Debug, Priority.Low);
 				listener.Close();
 			}
-			catch
+			catch (Exception ex)
 			{
-				Logger.Log("ClientHTTPManagementInterface: Couldn't start HttpListener. Maybe another application blocks TCP port 12000?", Category.Exception, Priority.Low);
+				Logger.Log("ClientHTTPManagementInterface: Couldn't start HttpListener. Maybe another application blocks TCP port 12000? " + ex.Message, Category.Exception, Priority.Low);
+				listener.Close();
 			}
 		}
 
@@ -171,7 +172,12 @@ namespace Client.ClientHTTPManagementInterface
 
 						}
 					}
-					catch { }
+					catch (Exception ex)
+					{
+						Logger.Log("ClientHTTPManagementInterface: Couldn't start a connection: " + ex.Message, Category.Exception, Priority.Low);
+						responseString += "INVALID PROFILE!";
+						response.StatusCode = 400;
+					}
 
 
 					break;
@@ -193,7 +199,11 @@ namespace Client.ClientHTTPManagementInterface
 				// You must close the output stream.
 				output.Close();
 			}
-			catch { }
+			catch (Exception ex)
+			{
+				Logger.Log("ClientHTTPManagementInterface: Couldn't send the response: " + ex.Message, Category.Exception, Priority.Low);
+				response.Abort();
+			}
 		}
 
 

@@ -45,9 +45,11 @@ namespace Client.UI.ConnectModule.Model
         }
       }
 
-      StreamReader sr = File.OpenText(file);
-      Profiles = (ServerProfiles)Serializer.Deserialize(sr);
-      sr.Close();
+      using (StreamReader sr = File.OpenText(file))
+      {
+        Profiles = (ServerProfiles)Serializer.Deserialize(sr);
+        sr.Close();
+      }
     }
 
     public void SaveXML()

@@ -7,7 +7,7 @@ using Microsoft.Practices.Prism.Logging;
 
 namespace Client.UI.AboutBoxModule.Models
 {
-    public class AboutBoxInfo
+    public class AboutBoxInfo : INotifyPropertyChanged
     {
         public class AssemblyDetails
         {
@@ -81,7 +81,7 @@ namespace Client.UI.AboutBoxModule.Models
           try
           {
             logger.Log("AboutBox - " + assemblyFullName, Category.Debug, Priority.Low);
-            logger.Log("AboutBox - Version:" + string.Format("{0}: {1}.{2}.{3}.{4} - {5}", assemblyName.Name, version.Major, version.MajorRevision, version.Minor, version.MinorRevision, version.Revision), Category.Debug, Priority.Low);
+            logger.Log("AboutBox - Version:" + string.Format("{0}: {1}.{2}.{3}.{4} - {5}", assemblyName.Name, version.Major, version.Minor, version.Build, version.Revision, version.Revision), Category.Debug, Priority.Low);
             //if locally dynamic, not worth to display
             if (a.GlobalAssemblyCache || a.IsDynamic)
                 continue;
@@ -95,7 +95,7 @@ namespace Client.UI.AboutBoxModule.Models
                                            majorRev = version.MajorRevision.ToString(),
                                            minor = version.Minor.ToString(),
                                            minorRev = version.MinorRevision.ToString(),
-                                           version = string.Format("{0}.{1}.{2}.{3}", version.Major, version.MajorRevision, version.Minor, version.MinorRevision),
+                                           version = string.Format("{0}.{1}.{2}.{3}", version.Major, version.Minor, version.Build, version.Revision),
                                            codeBase = assemblyName.CodeBase,
                                            fullName = assemblyFullName,
                                            description = System.Diagnostics.FileVersionInfo.GetVersionInfo(eCode).Comments

@@ -187,7 +187,7 @@ namespace Client.Shell.ViewModels
                 // Write log to file
                 if (dialog.FileName.Length > 0)
                 {
-                    using (System.IO.StreamWriter file = new System.IO.StreamWriter(dialog.FileName, true))
+                    using (System.IO.StreamWriter file = new System.IO.StreamWriter(dialog.FileName, false))
                     {
                         file.Write("---- Logging Data ----\r\n");
                         file.Write(this._ApplicationLogTrace);

@@ -291,6 +291,16 @@ namespace Client.Communication.Rest.Services
                 return -1;
             }
 
+            // Timeouts and message sizes of the binding configuration
+            WebHttpBinding configured = (WebHttpBinding)cf.Endpoint.Binding;
+            configured.OpenTimeout = TimeSpan.FromSeconds(config.OpenTimeout);
+            configured.CloseTimeout = TimeSpan.FromSeconds(config.CloseTimeout);
+            configured.SendTimeout = TimeSpan.FromSeconds(config.SendTimeout);
+            configured.ReceiveTimeout = TimeSpan.FromSeconds(config.ReceiveTimeout);
+            configured.MaxBufferPoolSize = config.MaxBufferPoolSize;
+            configured.MaxBufferSize = config.MaxBufferSize;
+            configured.MaxReceivedMessageSize = config.MaxReceivedMessageSize;
+
             IRestService client = cf.CreateChannel();
             WebServiceInformationResponse cdServerInfo;
 
@@ -340,6 +350,7 @@ namespace Client.Communication.Rest.Services
                 }
                 else
                 {
+                    cf.Abort();
                     return -4;
                 }
 
@@ -348,6 +359,7 @@ namespace Client.Communication.Rest.Services
             {
                 Logger.Log(string.Format("ClientRestComModule - Connecting error: {0}", cex.Message),
                      Category.Warn, Priority.High);
+                cf.Abort();
                 return -1;
             }
 
@@ -391,6 +403,7 @@ namespace Client.Communication.Rest.Services
                     }
                     else
                     {
+                        ((IClientChannel)client).Abort();
                         connectionState = 0;
                     }
                 }
@@ -675,7 +688,7 @@ namespace Client.Communication.Rest.Services
 
             foreach (var item in itemIds)
             {
-                idValidation.Add(item, false);
+                idValidation[item] = false;
             }
 
             ItemsResponse svc_resp = new ItemsResponse();
@@ -1059,8 +1072,15 @@ namespace Client.Communication.Rest.Services
 
             try
             {
-                response = _connectionList[connectRef].Client.json_GetHistory((param.Id),
-                    filter.TimeFrom, filter.TimeTo);
+                if (param.Id == null)
+                {
+                    response = _connectionList[connectRef].Client.json_GetHistory_paging(param.MoreDataRef);
+                }
+                else
+                {
+                    response = _connectionList[connectRef].Client.json_GetHistory((param.Id),
+                        filter.TimeFrom, filter.TimeTo);
+                }
             }
             catch (Exception ex)
             {

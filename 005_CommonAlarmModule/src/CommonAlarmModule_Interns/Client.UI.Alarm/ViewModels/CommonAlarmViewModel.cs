@@ -1,6 +1,7 @@
 namespace Client.UI.CommonAlarmModule.ViewModels
 {
     using System;
+    using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.ComponentModel;
@@ -44,7 +45,7 @@ namespace Client.UI.CommonAlarmModule.ViewModels
         private bool Running;
         private CommonAlarmManager _AlarmManager = new CommonAlarmManager();
         private AlarmFilterOptions _FilterOptions = new AlarmFilterOptions();
-        private Queue<string> _RegisterServerQueue = new Queue<string>();
+        private ConcurrentQueue<string> _RegisterServerQueue = new ConcurrentQueue<string>();
         private object thisLock = new object();
         private string _PriorityFrom;
         private string _PriorityTo;
@@ -210,8 +211,17 @@ namespace Client.UI.CommonAlarmModule.ViewModels
             {
                 tempAlarmDataList = new ObservableCollection<AlarmEventPointExtended>();
 
-                //remove server from list
-                RemoveServerFromList(connectRef);
+                //remove server from list, on the UI thread once the updating doesn't go through it
+                Task.Factory.StartNew(() =>
+                    {
+                        lock (thisLock)
+                        {
+                            this._Dispatcher.Invoke((Action)(() =>
+                                {
+                                    RemoveServerFromList(connectRef);
+                                }));
+                        }
+                    });
 
                 foreach (AlarmEventPointExtended point in AlarmManager.AlarmDataList)
                 {
@@ -247,10 +257,13 @@ namespace Client.UI.CommonAlarmModule.ViewModels
                     AddAlarmTypes(server);
                 }
 
-                this._Dispatcher.Invoke((Action)(() =>
-                    {
-                        AlarmManager.ServerList.Add(server);
-                    }));
+                lock (thisLock)
+                {
+                    this._Dispatcher.Invoke((Action)(() =>
+                        {
+                            AlarmManager.ServerList.Add(server);
+                        }));
+                }
             }
         }
 
@@ -607,8 +620,9 @@ namespace Client.UI.CommonAlarmModule.ViewModels
         {
             this.SetApplicationBusyState(true);
             Logger.Log("CommonAlarmViewModel - Filtering", Category.Info, Priority.Medium);
+            int priority;
 
-            if (string.IsNullOrEmpty(FilterOptions.PriorityFrom))
+            if (string.IsNullOrEmpty(FilterOptions.PriorityFrom) || !int.TryParse(FilterOptions.PriorityFrom, out priority))
             {
                 FilterOptions.PriorityFrom = "0";
             }
@@ -621,7 +635,7 @@ namespace Client.UI.CommonAlarmModule.ViewModels
                 FilterOptions.PriorityFrom = "0";
             }
 
-            if (string.IsNullOrEmpty(FilterOptions.PriorityTo))
+            if (string.IsNullOrEmpty(FilterOptions.PriorityTo) || !int.TryParse(FilterOptions.PriorityTo, out priority))
             {
                 FilterOptions.PriorityTo = "1000";
             }
@@ -643,10 +657,13 @@ namespace Client.UI.CommonAlarmModule.ViewModels
             }
 
 
-            FilterAlarmList();
+            Task.Factory.StartNew(() =>
+                {
+                    FilterAlarmList();
 
 
-            this.SetApplicationBusyState(false);
+                    this.SetApplicationBusyState(false);
+                });
         }
 
         /// <summary>
@@ -680,7 +697,10 @@ namespace Client.UI.CommonAlarmModule.ViewModels
         {
             Logger.Log("CommonAlarmViewModel - Refresh view", Category.Info, Priority.Medium);
 
-            UpdateAlarmList();
+            Task.Factory.StartNew(() =>
+                {
+                    UpdateAlarmList();
+                });
         }
 
         #endregion
@@ -712,7 +732,7 @@ namespace Client.UI.CommonAlarmModule.ViewModels
         {
             bool contNeeded = false;
             AlarmEventsParameter alarmEventParam = new AlarmEventsParameter() { MoreDataRef = null };
-            AlarmEventsFilter alarmEventFilter = new AlarmEventsFilter() { PriorityFrom = Int32.Parse(this.FilterOptions.PriorityFrom), PriorityTo = Int32.Parse(this.FilterOptions.PriorityTo), Types = _Types };
+            AlarmEventsFilter alarmEventFilter = new AlarmEventsFilter() { PriorityFrom = Int32.Parse(this._PriorityFrom), PriorityTo = Int32.Parse(this._PriorityTo), Types = _Types };
             AlarmResponseStatusType responseStatus = null;
             List<AlarmEventsType> alarmList = null;
 
@@ -868,9 +888,10 @@ namespace Client.UI.CommonAlarmModule.ViewModels
         /// <param name="e">The <see cref="System.ComponentModel.DoWorkEventArgs"/> instance containing the event data.</param>
         private void worker_DoRegistration(object sender, DoWorkEventArgs e)
         {
-            if (_RegisterServerQueue.Count > 0)
+            string connectRef;
+            if (_RegisterServerQueue.TryDequeue(out connectRef))
             {
-                RegisterServer(_RegisterServerQueue.Dequeue());
+                RegisterServer(connectRef);
             }
         }
 
@@ -938,7 +959,11 @@ namespace Client.UI.CommonAlarmModule.ViewModels
 
             _RegisterServerQueue.Enqueue(obj.ConnReference);
 
-            _BgWorker.RunWorkerAsync();
+            // a busy worker takes the reference up when it completes
+            if (!_BgWorker.IsBusy)
+            {
+                _BgWorker.RunWorkerAsync();
+            }
         }
 
         /// <summary>
@@ -949,7 +974,10 @@ namespace Client.UI.CommonAlarmModule.ViewModels
         {
             Logger.Log("CommonAlarmViewModel - Receives disconnect event: " + obj, Category.Info, Priority.Medium);
 
-            UnregisterServer(obj);
+            Task.Factory.StartNew(() =>
+                {
+                    UnregisterServer(obj);
+                });
         }
 
         #endregion

@@ -74,7 +74,7 @@ namespace Client.UI.ConnectModule.ViewModels
             {
                 this._ConnectData = value;
                
-                OnPropertyChanged("ConnectDetails");
+                OnPropertyChanged("ConnectData");
             }
         }
         public ConnectionConfig ConnectConfig
@@ -245,7 +245,7 @@ namespace Client.UI.ConnectModule.ViewModels
             profile.Name = this.ConnectData.SelectedProfileName;
             profile.Address = this.ConnectData.Endpoint;
 
-            if (this.ServerInfo.Business.Equals("Contact"))
+            if (this.ServerInfo.Business.Equals("Business"))
                 profile.Info.Business = "NA";
             else
                 profile.Info.Business = this.ServerInfo.Business;
@@ -303,7 +303,7 @@ namespace Client.UI.ConnectModule.ViewModels
         private void DeleteProfile()
         {
             Logger.Log("ConnectUIModule - Delete profile", Category.Info, Priority.Medium);
-            if (ProfileManager.ExistsProfile(ConnectData.ProfileList[ConnectData.SelectedProfile]))
+            if (ConnectData.SelectedProfile >= 0 && ConnectData.SelectedProfile < ConnectData.ProfileList.Count && ProfileManager.ExistsProfile(ConnectData.ProfileList[ConnectData.SelectedProfile]))
             {
                 ProfileManager.RemoveProfile(ConnectData.ProfileList[ConnectData.SelectedProfile]);
                 ProfileManager.SaveXML();
@@ -361,7 +361,14 @@ namespace Client.UI.ConnectModule.ViewModels
         private void SaveProfile(object obj)
         {
            Logger.Log("ConnectUIModule - SaveProfile", Category.Info, Priority.Medium);
-           this.SaveProfile();
+           try
+           {
+               this.SaveProfile();
+           }
+           catch (Exception ex) when (ex is FormatException || ex is OverflowException)
+           {
+               MessageBox.Show("Timeouts, sizes, polling intervals and the block loading size must be whole numbers!", "Server Profile XML", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+           }
         }
 
         private void DeleteProfile(object obj)
@@ -515,6 +522,7 @@ namespace Client.UI.ConnectModule.ViewModels
             catch (ThreadAbortException)
             {
                 Logger.Log("Connect ThreadAbortException", Category.Exception, Priority.High);
+                Thread.ResetAbort();
             }
             catch (EndpointNotFoundException ex)
             {
@@ -648,7 +656,11 @@ namespace Client.UI.ConnectModule.ViewModels
             ServerProfile profile = obj as ServerProfile;
             if (profile != null)
             {
-                StartConnection(profile);
+                // a connection asked for from outside starts only when the user agrees
+                if (MessageBox.Show(string.Format("Connect to {0}, as requested from outside?", profile.Address), "Connect", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                {
+                    StartConnection(profile);
+                }
             }
             else
             {

@@ -50,7 +50,7 @@ namespace Client.UI.ServerManagerModule.Services
             _Logger.Log(String.Format("ClientCommunication - IsSupportedOperation: {0},{1}",connectRef, operation), Category.Info, Priority.Medium);
             bool value = false;
 
-            switch (_ConnectionProtocols[connectRef])
+            switch (ConnectionProtocol(connectRef))
             {
                 case ProtocolType.SOAP:
                     value = _SoapServices.IsSupportedOperation(connectRef, operation);
@@ -90,10 +90,12 @@ namespace Client.UI.ServerManagerModule.Services
             {
                 // get list just for services supporting the operation
                 List<string> restRefs = null;
-                opRes = _RestServices.GetAllConnectionReferences(out restRefs);
+                Int32 restRes = _RestServices.GetAllConnectionReferences(out restRefs);
 
-                if (opRes == 0 && restRefs != null)
+                if (restRes == 0 && restRefs != null)
                     list.AddRange(restRefs);
+                if (opRes == 0)
+                    opRes = restRes;
             }
 
             connectRefsList = list;
@@ -108,7 +110,7 @@ namespace Client.UI.ServerManagerModule.Services
             Int32 opRes = 0;
             EwsServerInfo serverInfo = null;
 
-            switch (_ConnectionProtocols[connectRef])
+            switch (ConnectionProtocol(connectRef))
             {
                 case ProtocolType.SOAP:
                     opRes = _SoapServices.GetConnectionServerInfo(connectRef, out serverInfo);
@@ -139,7 +141,9 @@ namespace Client.UI.ServerManagerModule.Services
 
             if (_SoapServices != null)
             {
-                opRes = _RestServices.CloseAllConnections();
+                Int32 restRes = _RestServices.CloseAllConnections();
+                if (opRes == 0)
+                    opRes = restRes;
             }
 
             // Clear SOAP and REST connections
@@ -285,7 +289,7 @@ namespace Client.UI.ServerManagerModule.Services
 
             Int32 opRes = 0;
 
-            switch (_ConnectionProtocols[connectRef])
+            switch (ConnectionProtocol(connectRef))
             {
                 case ProtocolType.SOAP:
                     opRes = _SoapServices.Disconnect(connectRef);
@@ -312,7 +316,7 @@ namespace Client.UI.ServerManagerModule.Services
             Int32 opRes = 0;
             EwsServerInfo serverInfo = null;
 
-            switch (_ConnectionProtocols[connectRef])
+            switch (ConnectionProtocol(connectRef))
             {
                 case ProtocolType.SOAP:
                     opRes = _SoapServices.GetWebServiceInformation(connectRef, out serverInfo);
@@ -341,7 +345,7 @@ namespace Client.UI.ServerManagerModule.Services
             List<ContainerItemType> items = null;
             List<ErrorResultType> errors = null;
 
-            switch (_ConnectionProtocols[connectRef])
+            switch (ConnectionProtocol(connectRef))
             {
                 case ProtocolType.SOAP:
                     opRes = _SoapServices.GetContainerItems(connectRef, containerIds, out items, out errors);
@@ -367,7 +371,7 @@ namespace Client.UI.ServerManagerModule.Services
             ArrayOfItemType items = null;
             List<ErrorResultType> errors = null;
 
-            switch (_ConnectionProtocols[connectRef])
+            switch (ConnectionProtocol(connectRef))
             {
                 case ProtocolType.SOAP:
                     opRes = _SoapServices.GetItems(connectRef, itemIds, out items, out errors);
@@ -393,7 +397,7 @@ namespace Client.UI.ServerManagerModule.Services
             List<ValueTypeStateful> vals = null;
             List<ErrorResultType> errors = null;
 
-            switch (_ConnectionProtocols[connectRef])
+            switch (ConnectionProtocol(connectRef))
             {
                 case ProtocolType.SOAP:
                     opRes = _SoapServices.GetValues(connectRef, valueItemIds, out vals, out errors);
@@ -418,7 +422,7 @@ namespace Client.UI.ServerManagerModule.Services
             Int32 opRes = 0;
             List<ResultType> results = null;
 
-            switch (_ConnectionProtocols[connectRef])
+            switch (ConnectionProtocol(connectRef))
             {
                 case ProtocolType.SOAP:
                     opRes = _SoapServices.SetValue(connectRef, writeItemList, out results);
@@ -443,7 +447,7 @@ namespace Client.UI.ServerManagerModule.Services
             HistoryResponseStatusType respStatus = null;
             HistoryRecordsType records = null;
 
-            switch (_ConnectionProtocols[connectRef])
+            switch (ConnectionProtocol(connectRef))
             {
                 case ProtocolType.SOAP:
                     opRes = _SoapServices.GetHistory(connectRef, param, filter, out respStatus, out records);
@@ -469,7 +473,7 @@ namespace Client.UI.ServerManagerModule.Services
             AlarmResponseStatusType respStatus = null;
             List<AlarmEventsType> alarms = null;
 
-            switch (_ConnectionProtocols[connectRef])
+            switch (ConnectionProtocol(connectRef))
             {
                 case ProtocolType.SOAP:
                     opRes = _SoapServices.GetAlarmEvents(connectRef, param, filter, out respStatus, out alarms);
@@ -495,7 +499,7 @@ namespace Client.UI.ServerManagerModule.Services
             AlarmResponseStatusType respStatus = null;
             List<AlarmEventsType> alarms = null;
 
-            switch (_ConnectionProtocols[connectRef])
+            switch (ConnectionProtocol(connectRef))
             {
                 case ProtocolType.SOAP:
                     opRes = _SoapServices.GetUpdatedAlarmEvents(connectRef, param, filter, out respStatus, out alarms);
@@ -520,7 +524,7 @@ namespace Client.UI.ServerManagerModule.Services
             Int32 opRes = 0;
             List<ResultType> results = null;
 
-            switch (_ConnectionProtocols[connectRef])
+            switch (ConnectionProtocol(connectRef))
             {
                 case ProtocolType.SOAP:
                     opRes = _SoapServices.AcknowledgeAlarmEvent(connectRef, alarmItemIds, out results);
@@ -544,7 +548,7 @@ namespace Client.UI.ServerManagerModule.Services
             Int32 opRes = 0;
             List<String> results = null;
 
-            switch (_ConnectionProtocols[connectRef])
+            switch (ConnectionProtocol(connectRef))
             {
                 case ProtocolType.SOAP:
                     opRes = _SoapServices.GetAlarmEventTypes(connectRef, out results);
@@ -564,6 +568,22 @@ namespace Client.UI.ServerManagerModule.Services
         }
 
         #endregion Data Access
+
+        #endregion
+
+        #region Private
+
+        /// <summary>The protocol of a connection; none for a reference that is not connected, which the callers answer as a wrong protocol</summary>
+        private ProtocolType? ConnectionProtocol(string connectRef)
+        {
+            ProtocolType protocol;
+            if (connectRef == null || !_ConnectionProtocols.TryGetValue(connectRef, out protocol))
+            {
+                return null;
+            }
+
+            return protocol;
+        }
 
         #endregion
 

@@ -148,10 +148,14 @@ namespace Client.UI.DashboardModule.ViewModels
         }
 
         /// <summary>
-        /// Starts updating values in a new thread by regularly calling UpdateValueItems()
+        /// Starts updating values in a new thread by regularly calling UpdateValueItems(), unless one runs already
         /// </summary>
         private void StartAutoUpdating()
         {
+            if (this.UpdatingThread != null && this.UpdatingThread.IsAlive)
+            {
+                return;
+            }
             this.UpdatingThread = new Thread(new ThreadStart(UpdatingLoop));
             this.UpdatingThread.Start();       
         }
@@ -195,7 +199,7 @@ namespace Client.UI.DashboardModule.ViewModels
                 string serverRef = "";
                 int ret = 0;
 
-                foreach (ValueItemTile item in this.TileList.ValueItemTiles)
+                foreach (ValueItemTile item in new List<ValueItemTile>(this.TileList.ValueItemTiles))
                 {                    
                     try
                     {

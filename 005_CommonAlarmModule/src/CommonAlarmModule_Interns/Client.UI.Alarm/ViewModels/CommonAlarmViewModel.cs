@@ -974,10 +974,7 @@ namespace Client.UI.CommonAlarmModule.ViewModels
         {
             Logger.Log("CommonAlarmViewModel - Receives disconnect event: " + obj, Category.Info, Priority.Medium);
 
-            Task.Factory.StartNew(() =>
-                {
-                    UnregisterServer(obj);
-                });
+            UnregisterServer(obj);
         }
 
         #endregion

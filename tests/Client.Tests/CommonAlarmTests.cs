@@ -47,11 +47,11 @@ namespace Client.Tests
 
             AlarmResponseStatusType status;
             List<AlarmEventsType> alarms = null;
-            for (int i = 0; i < 50 && !composition.Logger.Entries.Any(e => e.Contains("AE1")); i++) Thread.Sleep(100);
+            for (int i = 0; i < 50 && !composition.Logger.Logged().Any(e => e.Contains("AE1")); i++) Thread.Sleep(100);
             composition.Communication.GetAlarmEvents(connectRef, new AlarmEventsParameter(), null, out status, out alarms);
             viewModel.ClosingCommand.Execute(null);
             Assert.Equal(2, alarms.Single(a => a.ID == "AE1").State);
-            Assert.Contains("CommonAlarmViewModel - Acknowledge alarm event AE1: acknowledged ", composition.Logger.Entries);
+            Assert.Contains("CommonAlarmViewModel - Acknowledge alarm event AE1: acknowledged ", composition.Logger.Logged());
         }
 
         [Fact]

@@ -27,6 +27,12 @@ namespace Client.Tests
         {
             lock (Entries) Entries.Add(message);
         }
+
+        /// <summary>A copy of the entries, safe while other threads still log.</summary>
+        public List<string> Logged()
+        {
+            lock (Entries) return new List<string>(Entries);
+        }
     }
 
     /// <summary>The real communication parts and the server manager, composed with MEF as the shell composes them.</summary>

@@ -77,6 +77,20 @@ namespace Client.Tests
         }
 
         [Fact]
+        public void FollowUpPagesAskForTheirReferenceAndAnErrorAnswerIsAFailure()
+        {
+            HistoryResponseStatusType historyStatus;
+            HistoryRecordsType history;
+            AlarmResponseStatusType status;
+            List<AlarmEventsType> alarms;
+
+            // The server answers an unknown item or paging reference with errors only
+            Assert.Equal(-1, _Communication.GetHistory(_ConnectRef, new HistoryParameter { Id = "B9.None" }, new HistoryFilter(), out historyStatus, out history));
+            Assert.Equal(-1, _Communication.GetAlarmEvents(_ConnectRef, new AlarmEventsParameter { MoreDataRef = "page2" }, null, out status, out alarms));
+            Assert.Equal(-1, _Communication.GetUpdatedAlarmEvents(_ConnectRef, new UpdatedAlarmEventsParameter { LastUpdate = "", MoreDataRef = "page2" }, null, out status, out alarms));
+        }
+
+        [Fact]
         public void DisconnectDropsTheConnection()
         {
             List<string> refs;

@@ -1089,7 +1089,7 @@ namespace Client.Communication.Rest.Services
                 connectionState = -1;
             }
 
-            if (response != null)
+            if (response != null && response.Status != null)
             {
                 statusResp.MoreDataAvailable = response.Status.MoreDataAvailable;
                 statusResp.MoreDataRef = response.Status.MoreDataRef;
@@ -1168,10 +1168,17 @@ namespace Client.Communication.Rest.Services
 
             try
             {
-                response = _connectionList[connectRef].Client.json_GetAlarmEvents(
-                    filter.PriorityFrom,
-                    filter.PriorityTo,
-                    _type);
+                if (param.MoreDataRef != null)
+                {
+                    response = _connectionList[connectRef].Client.json_GetAlarmEvents_paging(param.MoreDataRef);
+                }
+                else
+                {
+                    response = _connectionList[connectRef].Client.json_GetAlarmEvents(
+                        filter.PriorityFrom,
+                        filter.PriorityTo,
+                        _type);
+                }
             }
             catch (Exception ex)
             {
@@ -1180,7 +1187,7 @@ namespace Client.Communication.Rest.Services
                 connectionState = -1;
             }
 
-            if (response != null)
+            if (response != null && response.Status != null)
             {
                 statusResp.MoreDataAvailable = response.Status.MoreDataAvailable;
                 statusResp.MoreDataRef = response.Status.MoreDataRef;
@@ -1243,7 +1250,7 @@ namespace Client.Communication.Rest.Services
 
             string _type = string.Empty;
 
-            if (filter.Types.Count > 0)
+            if (filter != null && filter.Types.Count > 0)
             {
                 Logger.Log("ClientRestComModule - REST interface supports only filter with one alarm type.", 
                     Category.Warn, Priority.High);
@@ -1253,11 +1260,18 @@ namespace Client.Communication.Rest.Services
 
             try
             {
-                response = _connectionList[connectRef].Client.json_GetUpdatedAlarmEvents(
-                    filter.PriorityFrom,
-                    filter.PriorityTo,
-                    _type,
-                    param.LastUpdate);
+                if (param.MoreDataRef != null)
+                {
+                    response = _connectionList[connectRef].Client.json_GetUpdatedAlarmEvents_paging(param.MoreDataRef);
+                }
+                else
+                {
+                    response = _connectionList[connectRef].Client.json_GetUpdatedAlarmEvents(
+                        filter.PriorityFrom,
+                        filter.PriorityTo,
+                        _type,
+                        param.LastUpdate);
+                }
             }
             catch (Exception ex)
             {
@@ -1266,7 +1280,7 @@ namespace Client.Communication.Rest.Services
                 connectionState = -1;
             }
 
-            if (response != null)
+            if (response != null && response.Status != null)
             {
                 statusResp.MoreDataAvailable = response.Status.MoreDataAvailable;
                 statusResp.MoreDataRef = response.Status.MoreDataRef;

@@ -37,7 +37,7 @@ namespace Client.Infrastructure
             EventAggregator.GetEvent<GlobalStatusEvent>().Publish(new StatusEvent { Type = type, Message = message });
         }
 
-        protected void SendValidationIssus(ValidationEventType type, string message, string details)
+        protected void SendValidationIssue(ValidationEventType type, string message, string details)
         {
             EventAggregator.GetEvent<ValidationIssueEvent>().Publish(new ValidationEvent { ValidationIssueType = type, Message = message, Details = details });
         }

@@ -126,7 +126,7 @@ namespace Client.UI.ServerManagerModule
             return openConnections;
         }
 
-        public Connection GetConnnection(string connectReference)
+        public Connection GetConnection(string connectReference)
         {
             return _ConnectionList[connectReference];
         }

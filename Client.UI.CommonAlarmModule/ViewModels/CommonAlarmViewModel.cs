@@ -744,7 +744,7 @@ namespace Client.UI.CommonAlarmModule.ViewModels
                 if (!this.AlarmManager.AlarmTypeExists(server.ServerRef, _Types[0]))
                 {
                     Logger.Log(string.Format("CommonAlarmViewModel - GetAlarmEvents failed: Server returns alarm data for an alarm type which the server doesn't known! {0}, {1}", _Types[0], server.ServerRef), Category.Exception, Priority.Low);
-                    this.SendValidationIssus(ValidationEventType.ContractConformance, string.Format("Unknown alarm type: {0}", _Types[0]), string.Format("Server {0}({1} returns data for an alarm type which the server doesn't contain.)", server.Name, server.ServerRef));
+                    this.SendValidationIssue(ValidationEventType.ContractConformance, string.Format("Unknown alarm type: {0}", _Types[0]), string.Format("Server {0}({1} returns data for an alarm type which the server doesn't contain.)", server.Name, server.ServerRef));
                     return;
                 }
             }
@@ -761,7 +761,7 @@ namespace Client.UI.CommonAlarmModule.ViewModels
                     if (alarm.State < 1 || alarm.State > 3)
                     {
                         Logger.Log(string.Format("CommonAlarmViewModel - ReadAllAlarmEvents: invalid alarm state according to spec: not an active alarm! {0}, {1}", alarm.SourceID, alarm.State), Category.Exception, Priority.Low);
-                        this.SendValidationIssus(ValidationEventType.ContractConformance, string.Format("Invalid alarm state: {0}", alarm.State), string.Format(" invalid alarm state according to spec: not an active alarm! {0}, {1}", alarm.SourceID, alarm.State));
+                        this.SendValidationIssue(ValidationEventType.ContractConformance, string.Format("Invalid alarm state: {0}", alarm.State), string.Format(" invalid alarm state according to spec: not an active alarm! {0}, {1}", alarm.SourceID, alarm.State));
                     }
                 }
             }

@@ -423,7 +423,7 @@ namespace Client.UI.ConnectModule.ViewModels
                 {
                     Logger.Log(string.Format("Using non-compliant Message version {0} to connect: {1}", bindingInfo.MessageVersion, endpoint), Category.Info, Priority.Medium);
                     base.SendStatus(StatusEventType.Error, string.Format("Using {0} non-compliant to specification!", bindingInfo.MessageVersion));
-                    base.SendValidationIssus(ValidationEventType.XMLSchema, "Message version is not compliant", string.Format("The used message version {0} is not compliant to the specification. Use SOAP 1.2.\r\n\t({1})", bindingInfo.MessageVersion, endpoint));
+                    base.SendValidationIssue(ValidationEventType.XMLSchema, "Message version is not compliant", string.Format("The used message version {0} is not compliant to the specification. Use SOAP 1.2.\r\n\t({1})", bindingInfo.MessageVersion, endpoint));
                 }
 
                 EwsContentTolerance toleranceBehaviour = new EwsContentTolerance()

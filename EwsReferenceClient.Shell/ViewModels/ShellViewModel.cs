@@ -117,7 +117,7 @@ namespace Client.Shell.ViewModels
         private CallbackLogger CbkLogger = null;
 
         IRegionManager RegionManager;
-        IEventAggregator EventAggrgeator;
+        IEventAggregator EventAggregator;
         IRegionNavigationJournal Journal;
         
         #endregion // Properties
@@ -129,7 +129,7 @@ namespace Client.Shell.ViewModels
             this.IsApplicationBusy = true;
             //Setup Prism
             RegionManager = regionManager;
-            EventAggrgeator = events;
+            EventAggregator = events;
             NavigateCommand = new DelegateCommand<object>(this.Navigate);
             ApplicationCommands.NavigateCommand.RegisterCommand(this.NavigateCommand);
 
@@ -147,11 +147,11 @@ namespace Client.Shell.ViewModels
             this.StatusManager = new Model.GlobalStatusManager();
             this.StatusManager.Start();
             // Subscribe for Status Updates
-            EventAggrgeator.GetEvent<GlobalStatusEvent>().Subscribe(GlobalStatusEventHandler, ThreadOption.UIThread);
+            EventAggregator.GetEvent<GlobalStatusEvent>().Subscribe(GlobalStatusEventHandler, ThreadOption.UIThread);
             // Subscribe for Validation Issues
-            EventAggrgeator.GetEvent<ValidationIssueEvent>().Subscribe(ValidationEventHandler, ThreadOption.UIThread);
+            EventAggregator.GetEvent<ValidationIssueEvent>().Subscribe(ValidationEventHandler, ThreadOption.UIThread);
             // Subscribe for busy
-            EventAggrgeator.GetEvent<ApplicationBusyEvent>().Subscribe(ApplicationBusyHandler, ThreadOption.UIThread);
+            EventAggregator.GetEvent<ApplicationBusyEvent>().Subscribe(ApplicationBusyHandler, ThreadOption.UIThread);
  
             // General init
             this.IsApplicationLogTraceActive = true;

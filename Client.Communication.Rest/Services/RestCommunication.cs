@@ -302,17 +302,17 @@ namespace Client.Communication.Rest.Services
             configured.MaxReceivedMessageSize = config.MaxReceivedMessageSize;
 
             IRestService client = cf.CreateChannel();
-            WebServiceInformationResponse cdServerInfo;
+            WebServiceInformationResponse serverInfo;
 
             // Read server information
             // in case the service is not available return with connection state [-1]
             // in case no valid service information is received return with connection state [-4]
             try
             {
-                cdServerInfo = ((IRestService)client).json_GetWebServiceInfo();
-                if (cdServerInfo == null)
+                serverInfo = ((IRestService)client).json_GetWebServiceInfo();
+                if (serverInfo == null)
                 {
-                    cdServerInfo = ((IRestService)client).json_GetWebServiceInfo();
+                    serverInfo = ((IRestService)client).json_GetWebServiceInfo();
                 }
 
                 // Save server information in new list entry and and new channel as new communication
@@ -320,18 +320,18 @@ namespace Client.Communication.Rest.Services
                 // log the error and return with connection state [-1] in case of server failure
                 // log the error and return with connection state [-4] in case no server information was
                 // returned
-                if ((cdServerInfo != null) && !cdServerInfo.MajorVersion.Equals("Unknown"))
+                if ((serverInfo != null) && !serverInfo.MajorVersion.Equals("Unknown"))
                 {
                     conn.Server = new EwsServerInfo();
                     conn.Server.EndpointAddress = address;
-                    conn.Server.MajorVersion = cdServerInfo.MajorVersion;
-                    conn.Server.MinorVersion = cdServerInfo.MinorVersion;
-                    conn.Server.TargetNamespace = cdServerInfo.UsedNamespace;
+                    conn.Server.MajorVersion = serverInfo.MajorVersion;
+                    conn.Server.MinorVersion = serverInfo.MinorVersion;
+                    conn.Server.TargetNamespace = serverInfo.UsedNamespace;
 
                     List<string> serverOperationList = new List<string>();
-                    serverOperationList.AddRange(cdServerInfo.SupportedOperations);
+                    serverOperationList.AddRange(serverInfo.SupportedOperations);
 
-                    if (cdServerInfo.DirectPropertyAccess)
+                    if (serverInfo.DirectPropertyAccess)
                     {
                         serverOperationList.Add("property");
                     }
@@ -439,18 +439,18 @@ namespace Client.Communication.Rest.Services
             try
             {
                 // Read server information string
-                WebServiceInformationResponse cdServerInfo = client.json_GetWebServiceInfo();
-                if (cdServerInfo != null)
+                WebServiceInformationResponse serverInfo = client.json_GetWebServiceInfo();
+                if (serverInfo != null)
                 {
-                    info.MajorVersion = cdServerInfo.MajorVersion;
-                    info.MinorVersion = cdServerInfo.MinorVersion;
-                    info.TargetNamespace = cdServerInfo.UsedNamespace;
+                    info.MajorVersion = serverInfo.MajorVersion;
+                    info.MinorVersion = serverInfo.MinorVersion;
+                    info.TargetNamespace = serverInfo.UsedNamespace;
                     info.EndpointAddress = conn.Server.EndpointAddress;
 
                     List<string> serverInfoList = new List<string>();
-                    serverInfoList.AddRange(cdServerInfo.SupportedOperations);
+                    serverInfoList.AddRange(serverInfo.SupportedOperations);
 
-                    if (cdServerInfo.DirectPropertyAccess)
+                    if (serverInfo.DirectPropertyAccess)
                     {
                         serverInfoList.Add("property");
                     }
@@ -1152,14 +1152,14 @@ namespace Client.Communication.Rest.Services
                 filter.Types = new List<string>();
             }
 
-            string _type = string.Empty;
+            string type = string.Empty;
 
             if (filter.Types.Count > 0)
             {
                 Logger.Log("ClientRestComModule - REST interface supports only filter with one alarm type.", 
                     Category.Warn, Priority.High);
 
-                _type = filter.Types.First();
+                type = filter.Types.First();
             }
 
             // Send alarm events request with correct filter information and store history properties
@@ -1177,7 +1177,7 @@ namespace Client.Communication.Rest.Services
                     response = _connectionList[connectRef].Client.json_GetAlarmEvents(
                         filter.PriorityFrom,
                         filter.PriorityTo,
-                        _type);
+                        type);
                 }
             }
             catch (Exception ex)
@@ -1248,14 +1248,14 @@ namespace Client.Communication.Rest.Services
             // log the error and retun with connection state [-1] in case of failure
             UpdatedAlarmEventsResponse response = null;
 
-            string _type = string.Empty;
+            string type = string.Empty;
 
             if (filter != null && filter.Types.Count > 0)
             {
                 Logger.Log("ClientRestComModule - REST interface supports only filter with one alarm type.", 
                     Category.Warn, Priority.High);
 
-                _type = filter.Types.First();
+                type = filter.Types.First();
             }
 
             try
@@ -1269,7 +1269,7 @@ namespace Client.Communication.Rest.Services
                     response = _connectionList[connectRef].Client.json_GetUpdatedAlarmEvents(
                         filter.PriorityFrom,
                         filter.PriorityTo,
-                        _type,
+                        type,
                         param.LastUpdate);
                 }
             }

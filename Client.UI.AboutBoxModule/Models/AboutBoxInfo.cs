@@ -86,7 +86,7 @@ namespace Client.UI.AboutBoxModule.Models
             if (a.GlobalAssemblyCache || a.IsDynamic)
                 continue;
             //handle uridecode using "Uri"
-            string eCode = new Uri(assemblyName.CodeBase).LocalPath; //local path!
+            string localPath = new Uri(assemblyName.CodeBase).LocalPath; //local path!
 
             var completeInfo = new AssemblyDetails
                                        {
@@ -98,7 +98,7 @@ namespace Client.UI.AboutBoxModule.Models
                                            version = string.Format("{0}.{1}.{2}.{3}", version.Major, version.Minor, version.Build, version.Revision),
                                            codeBase = assemblyName.CodeBase,
                                            fullName = assemblyFullName,
-                                           description = System.Diagnostics.FileVersionInfo.GetVersionInfo(eCode).Comments
+                                           description = System.Diagnostics.FileVersionInfo.GetVersionInfo(localPath).Comments
                                        };
             _assembliesInfoStruct.Add(completeInfo);
           }

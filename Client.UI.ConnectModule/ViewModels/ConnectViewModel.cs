@@ -630,24 +630,24 @@ namespace Client.UI.ConnectModule.ViewModels
 
         public void OnNavigatedFrom(NavigationContext navigationContext)
         {
-            IRegion regi = RegionManager.Regions["MenuBarRegion"];
-            object view = regi.GetView("ConnectMenuView");
+            IRegion menuBarRegion = RegionManager.Regions["MenuBarRegion"];
+            object view = menuBarRegion.GetView("ConnectMenuView");
             Logger.Log("ConnectModule - AddMenuBar", Category.Info, Priority.Medium);
             if (view != null)
             {
-                regi.Remove(view);
+                menuBarRegion.Remove(view);
             }
         }
 
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
-            IRegion regi = this.RegionManager.Regions["MenuBarRegion"];
-            object view = regi.GetView("ConnectMenuView");
+            IRegion menuBarRegion = this.RegionManager.Regions["MenuBarRegion"];
+            object view = menuBarRegion.GetView("ConnectMenuView");
             if (view == null)
             {
                 Logger.Log("ConnectModule - AddMenuBar", Category.Info, Priority.Medium);
                 ConnectMenuView menuView = ServiceLocator.Current.GetInstance<ConnectMenuView>();
-                regi.Add(menuView, "ConnectMenuView");
+                menuBarRegion.Add(menuView, "ConnectMenuView");
             }
         }
 

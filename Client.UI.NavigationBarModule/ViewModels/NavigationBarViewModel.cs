@@ -62,9 +62,9 @@ namespace Client.UI.NavigationBarModule.ViewModels
         {
             Logger.Log(string.Format("NavigationBar - Navigate to {0}, {1}",
                        server.ConnReference, server.ServerName), Category.Info, Priority.Medium);
-            UriQuery View = new UriQuery();
-            View.Add("ServerID", server.ConnReference);
-            RegionManager.RequestNavigate("ContentRegion", new Uri("ServerInstanceView" + View, UriKind.Relative), NavigationCompleted);
+            UriQuery query = new UriQuery();
+            query.Add("ServerID", server.ConnReference);
+            RegionManager.RequestNavigate("ContentRegion", new Uri("ServerInstanceView" + query, UriKind.Relative), NavigationCompleted);
         }
 
         private void NavigationCompleted(NavigationResult obj)
@@ -91,15 +91,15 @@ namespace Client.UI.NavigationBarModule.ViewModels
         private void ClosingInstance(object obj)
         {
             
-            string Event = obj as string;
+            string connectRef = obj as string;
 
-            if (Event != null)
+            if (connectRef != null)
             {
                 Logger.Log(string.Format("NavigationBar - Publish disconnect event: {0} ",
-                           Event), Category.Info, Priority.Medium);
+                           connectRef), Category.Info, Priority.Medium);
 
                 DisconnectEvent Disconnect = EventAggregator.GetEvent<DisconnectEvent>();
-                Disconnect.Publish( Event );
+                Disconnect.Publish( connectRef );
             }
             else
             {

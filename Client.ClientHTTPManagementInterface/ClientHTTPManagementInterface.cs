@@ -188,7 +188,7 @@ namespace Client.ClientHTTPManagementInterface
 			}
 
 			responseString += "</body></html>";
-			byte[] buffer = System.Text.Encoding.UTF8.GetBytes(responseString.ToString());
+			byte[] buffer = System.Text.Encoding.UTF8.GetBytes(responseString);
 
 			try
 			{

@@ -111,12 +111,10 @@ namespace Client.Communication.Rest.Services
         /// <returns>Connection state</returns>
         public int ConnectionBindingInfo(string connectRef, out EwsBindingConfig binding)
         {
-            int connectionState = 0;
-
             RestConnection conn = _connectionList[connectRef];
             binding = conn.Binding;
 
-            return connectionState;
+            return 0;
         }
 
 
@@ -128,12 +126,10 @@ namespace Client.Communication.Rest.Services
         /// <returns>Connection state</returns>
         public int GetConnectionServerInfo(string connectRef, out EwsServerInfo server)
         {
-            int connectionState = 0;
-
             RestConnection conn = _connectionList[connectRef];
             server = conn.Server;
 
-            return connectionState;
+            return 0;
         }
 
 
@@ -162,8 +158,6 @@ namespace Client.Communication.Rest.Services
         /// <returns>Connection state</returns>
         public int ConnectEx(string address, out string connectRef)
         {
-            int connectionState = 0;
-
             EwsSecurity security = new EwsSecurity()
             {
                 AuthenticationScheme = AuthenticationSchemes.Anonymous,
@@ -171,9 +165,7 @@ namespace Client.Communication.Rest.Services
                 Username = null
             };
 
-            connectionState = this.ConnectEx(address, security, out connectRef);
-
-            return connectionState;
+            return this.ConnectEx(address, security, out connectRef);
         }
 
 
@@ -186,8 +178,6 @@ namespace Client.Communication.Rest.Services
         /// <returns>Connection state</returns>
         public int ConnectEx(string address, EwsSecurity security, out string connectRef)
         {
-            int connectionState = 0;
-
             EwsBindingConfig config = new EwsBindingConfig
             {
                 MessageVersion = System.ServiceModel.Channels.MessageVersion.None,
@@ -203,9 +193,7 @@ namespace Client.Communication.Rest.Services
                 CloseTimeout = 10
             };
 
-            connectionState = this.ConnectEx(address, security, config, out connectRef);
-
-            return connectionState;
+            return this.ConnectEx(address, security, config, out connectRef);
         }
 
 
@@ -219,12 +207,7 @@ namespace Client.Communication.Rest.Services
         /// <returns>Connection state</returns>
         public int ConnectEx(string address, EwsSecurity security, EwsBindingConfig config, out string connectRef)
         {
-            int connectionState = 0;
-
-            connectionState = this.ConnectEx(address, security, config, null, out connectRef);
-
-            return connectionState;
-
+            return this.ConnectEx(address, security, config, null, out connectRef);
         }
 
 
@@ -309,10 +292,10 @@ namespace Client.Communication.Rest.Services
             // in case no valid service information is received return with connection state [-4]
             try
             {
-                serverInfo = ((IRestService)client).json_GetWebServiceInfo();
+                serverInfo = client.json_GetWebServiceInfo();
                 if (serverInfo == null)
                 {
-                    serverInfo = ((IRestService)client).json_GetWebServiceInfo();
+                    serverInfo = client.json_GetWebServiceInfo();
                 }
 
                 // Save server information in new list entry and and new channel as new communication
@@ -1078,7 +1061,7 @@ namespace Client.Communication.Rest.Services
                 }
                 else
                 {
-                    response = _connectionList[connectRef].Client.json_GetHistory((param.Id),
+                    response = _connectionList[connectRef].Client.json_GetHistory(param.Id,
                         filter.TimeFrom, filter.TimeTo);
                 }
             }

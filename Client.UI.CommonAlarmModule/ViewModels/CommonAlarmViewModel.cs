@@ -527,8 +527,6 @@ namespace Client.UI.CommonAlarmModule.ViewModels
      
         private bool ProcessAlarmEvents(List<AlarmEventsType> alarmEvents, ServerDataTypes server)
         {
-            bool status = true;
-
             //process alarm events
             if (alarmEvents == null)
             {
@@ -541,13 +539,11 @@ namespace Client.UI.CommonAlarmModule.ViewModels
                     AddAlarmEvent(alarmEvent, server);
                 }));
             }
-            return status;
+            return true;
         }
 
         private bool ProcessUpdatedAlarmEvents(List<AlarmEventsType> alarmEvents, ServerDataTypes server)
         {
-            bool status = true;
-
             //process alarm events
             if (alarmEvents == null)
             {
@@ -561,7 +557,7 @@ namespace Client.UI.CommonAlarmModule.ViewModels
                 }));
             }
 
-            return status;
+            return true;
         }
 
         private void SaveCurrentAlarmsToFile()
@@ -676,7 +672,7 @@ namespace Client.UI.CommonAlarmModule.ViewModels
 
             string serverRef = (string)obj;
 
-            if (serverRef != null && ClientCommunication.IsSupportedOperation((string)serverRef, "AcknowledgeAlarmEvents"))
+            if (serverRef != null && ClientCommunication.IsSupportedOperation(serverRef, "AcknowledgeAlarmEvents"))
             {
                 Task.Factory.StartNew(() =>
                     {

@@ -308,15 +308,11 @@ namespace Client.UI.ConnectModule.ViewModels
                 ProfileManager.RemoveProfile(ConnectData.ProfileList[ConnectData.SelectedProfile]);
                 ProfileManager.SaveXML();
                 UpdateProfileList();
-                MessageBoxButton buttons = MessageBoxButton.OK;
-                MessageBoxImage img = MessageBoxImage.Asterisk;
-                MessageBox.Show("Server profile was deleted!", "Server Profile XML", buttons, img);
+                MessageBox.Show("Server profile was deleted!", "Server Profile XML", MessageBoxButton.OK, MessageBoxImage.Asterisk);
             }
             else
             {
-                MessageBoxButton buttons = MessageBoxButton.OK;
-                MessageBoxImage img = MessageBoxImage.Exclamation;
-                MessageBox.Show("Server profile doesn't exist!", "Server Profile XML", buttons, img);
+                MessageBox.Show("Server profile doesn't exist!", "Server Profile XML", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
 
@@ -440,8 +436,7 @@ namespace Client.UI.ConnectModule.ViewModels
 
                 string connectRef;
 
-                int status;
-                status = this.Services.ConnectEx(endpoint, securityMode, bindingInfo, toleranceBehaviour, out connectRef);
+                int status = this.Services.ConnectEx(endpoint, securityMode, bindingInfo, toleranceBehaviour, out connectRef);
                 Logger.Log(string.Format("ConnectEx - status: {0}, connectRef: {1}", StatusCode.GetStatusCodeString(status), connectRef), Category.Info, Priority.Medium);
                 if (status == 0 && connectRef != null)
                 {

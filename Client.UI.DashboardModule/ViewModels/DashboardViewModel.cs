@@ -79,7 +79,7 @@ namespace Client.UI.DashboardModule.ViewModels
             base.EventAggregator.GetEvent<DisconnectEvent>().Subscribe(DisconnectEventHandler);
             base.EventAggregator.GetEvent<AddToDashboardEvent>().Subscribe(NewItemEventHandler);
 
-            ClosingCommand = new DelegateCommand<object>((obj) => Closing(obj));
+            ClosingCommand = new DelegateCommand<object>(Closing);
             ApplicationCommands.ExitCommand.RegisterCommand(ClosingCommand);
             StartAutoUpdating();
         }
@@ -211,8 +211,7 @@ namespace Client.UI.DashboardModule.ViewModels
 
                         if (ret != (int)StatusCodes.Good)
                         {
-                            string s = ((StatusCodes)ret).ToString();
-                            this._logger.Log(string.Format("Dashboard - Communication Status: {0}", s), Category.Warn, Priority.Medium);
+                            this._logger.Log(string.Format("Dashboard - Communication Status: {0}", (StatusCodes)ret), Category.Warn, Priority.Medium);
                         }
                         else
                         {

@@ -98,8 +98,7 @@ namespace Client.UI.NavigationBarModule.ViewModels
                 Logger.Log(string.Format("NavigationBar - Publish disconnect event: {0} ",
                            connectRef), Category.Info, Priority.Medium);
 
-                DisconnectEvent Disconnect = EventAggregator.GetEvent<DisconnectEvent>();
-                Disconnect.Publish( connectRef );
+                EventAggregator.GetEvent<DisconnectEvent>().Publish( connectRef );
             }
             else
             {

@@ -7,6 +7,7 @@ using Client.UI.ServerManagerModule.Resources;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.Prism.Regions;
+using Client.Infrastructure.Constants;
 
 
 namespace Client.UI.ServerManagerModule
@@ -64,7 +65,7 @@ namespace Client.UI.ServerManagerModule
         {
             int opRes = Services.Disconnect(connectRef);
 
-            if (opRes != 0)
+            if (opRes != (int)StatusCodes.Good)
             {
                 Logger.Log(String.Format("ServerManager - Disconnect failed: {0}",connectRef), Category.Warn, Priority.High);
             }

@@ -12,6 +12,7 @@ using CommonFunctions.Validation;
 
 using CommonTypes.DataExchange;
 using Client.Infrastructure.Services;
+using Client.Infrastructure.Constants;
 
 
 namespace Client.Communication.Rest.Services
@@ -91,12 +92,12 @@ namespace Client.Communication.Rest.Services
         /// <returns>Connection state</returns>
         public int GetAllConnectionReferences(out List<string> connectRefsList)
         {
-            int connectionState = 0;
+            int connectionState = (int)StatusCodes.Good;
 
             connectRefsList = new List<string>(_connectionList.Keys);
             if (connectRefsList == null)
             {
-                connectionState = -5;
+                connectionState = (int)StatusCodes.ConnectionListFailure;
             }
 
             return connectionState;
@@ -114,7 +115,7 @@ namespace Client.Communication.Rest.Services
             RestConnection conn = _connectionList[connectRef];
             binding = conn.Binding;
 
-            return 0;
+            return (int)StatusCodes.Good;
         }
 
 
@@ -129,7 +130,7 @@ namespace Client.Communication.Rest.Services
             RestConnection conn = _connectionList[connectRef];
             server = conn.Server;
 
-            return 0;
+            return (int)StatusCodes.Good;
         }
 
 
@@ -138,7 +139,7 @@ namespace Client.Communication.Rest.Services
         /// <returns>Connection state</returns>
         public int CloseAllConnections()
         {
-            int connectionState = 0;
+            int connectionState = (int)StatusCodes.Good;
 
             List<string> tempConnectRefsList = new List<string>(_connectionList.Keys);
             foreach (var key in tempConnectRefsList)
@@ -271,7 +272,7 @@ namespace Client.Communication.Rest.Services
 
             if (cf == null)
             {
-                return -1;
+                return (int)StatusCodes.CommunicationError;
             }
 
             // Timeouts and message sizes of the binding configuration
@@ -334,7 +335,7 @@ namespace Client.Communication.Rest.Services
                 else
                 {
                     cf.Abort();
-                    return -4;
+                    return (int)StatusCodes.NoValidServerInformation;
                 }
 
             }
@@ -343,10 +344,10 @@ namespace Client.Communication.Rest.Services
                 Logger.Log(string.Format("ClientRestComModule - Connecting error: {0}", cex.Message),
                      Category.Warn, Priority.High);
                 cf.Abort();
-                return -1;
+                return (int)StatusCodes.CommunicationError;
             }
 
-            return 0;
+            return (int)StatusCodes.Good;
         }
 
 
@@ -357,7 +358,7 @@ namespace Client.Communication.Rest.Services
         /// <returns>Connection state</returns>
         public int Disconnect(string connectRef)
         {
-            int connectionState = 0;
+            int connectionState = (int)StatusCodes.Good;
 
             bool containsKey = false;
 
@@ -382,22 +383,22 @@ namespace Client.Communication.Rest.Services
                 {
                     if (!_connectionList.Remove(connectRef))
                     {
-                        connectionState = -5;
+                        connectionState = (int)StatusCodes.ConnectionListFailure;
                     }
                     else
                     {
                         ((IClientChannel)client).Abort();
-                        connectionState = 0;
+                        connectionState = (int)StatusCodes.Good;
                     }
                 }
                 else
                 {
-                    connectionState = -6;
+                    connectionState = (int)StatusCodes.UnknownConnection;
                 }
             }
             else
             {
-                connectionState = -6;
+                connectionState = (int)StatusCodes.UnknownConnection;
             }
 
             return connectionState;
@@ -413,7 +414,7 @@ namespace Client.Communication.Rest.Services
         /// <returns>Connection state</returns>
         public int GetWebServiceInformation(string connectRef, out EwsServerInfo info)
         {
-            int connectionState = 0;
+            int connectionState = (int)StatusCodes.Good;
             // Prepare connection
             info = new EwsServerInfo();
             RestConnection conn = _connectionList[connectRef];
@@ -442,7 +443,7 @@ namespace Client.Communication.Rest.Services
                 }
                 else
                 {
-                    connectionState = -1;
+                    connectionState = (int)StatusCodes.CommunicationError;
 
                     Logger.Log("ClientRestComModule - Could not get the web service information", 
                         Category.Warn, Priority.High);
@@ -451,7 +452,7 @@ namespace Client.Communication.Rest.Services
             }
             catch (Exception cex)
             {
-                connectionState = -1;
+                connectionState = (int)StatusCodes.CommunicationError;
 
                 Logger.Log(string.Format("ClientRestComModule - Get web service information exception: {0}", 
                     cex.Message),
@@ -481,7 +482,7 @@ namespace Client.Communication.Rest.Services
             out List<ContainerItemType> containerList,
             out List<ErrorResultType> errorList)
         {
-            int connectionState = 0;
+            int connectionState = (int)StatusCodes.Good;
             containerList = new List<ContainerItemType>();
             errorList = new List<ErrorResultType>();
             ContainerItemsResponse svc_resp = null;
@@ -503,7 +504,7 @@ namespace Client.Communication.Rest.Services
                 }
                 catch (Exception ex)
                 {
-                    connectionState = -1;
+                    connectionState = (int)StatusCodes.CommunicationError;
 
                     Logger.Log(string.Format("ClientRestComModule - GetContainerItems: {0}, {1}", ex.Message, connectRef),
                         Category.Warn, Priority.High);
@@ -638,7 +639,7 @@ namespace Client.Communication.Rest.Services
             }
             else
             {
-                connectionState = -1;
+                connectionState = (int)StatusCodes.CommunicationError;
             }
 
             return connectionState;
@@ -661,7 +662,7 @@ namespace Client.Communication.Rest.Services
         public int GetItems(
             string connectRef, List<string> itemIds, out ArrayOfItemType itemList, out List<ErrorResultType> errorList)
         {
-            int connectionState = 0;
+            int connectionState = (int)StatusCodes.Good;
 
             itemList = new ArrayOfItemType();
             errorList = new List<ErrorResultType>();
@@ -694,7 +695,7 @@ namespace Client.Communication.Rest.Services
                     Logger.Log(string.Format("ClientRestComModule - GetValue error: {0}, {1}", ex.Message, connectRef),
                         Category.Warn, Priority.High);
 
-                    connectionState = -1;
+                    connectionState = (int)StatusCodes.CommunicationError;
                 }
 
                 if ((valueResponse != null) && (valueResponse.Item != null))
@@ -718,7 +719,7 @@ namespace Client.Communication.Rest.Services
                     Logger.Log(string.Format("ClientRestComModule - GetValue error: {0}, {1}", ex.Message, connectRef),
                         Category.Warn, Priority.High);
 
-                    connectionState = -1;
+                    connectionState = (int)StatusCodes.CommunicationError;
                 }
 
                 if ((historyResponse != null) && (historyResponse.Item != null))
@@ -742,7 +743,7 @@ namespace Client.Communication.Rest.Services
                     Logger.Log(string.Format("ClientRestComModule - GetValue error: {0}, {1}", ex.Message, connectRef),
                         Category.Warn, Priority.High);
 
-                    connectionState = -1;
+                    connectionState = (int)StatusCodes.CommunicationError;
                 }
 
                 if (alarmResponse != null && alarmResponse.Item != null)
@@ -818,7 +819,7 @@ namespace Client.Communication.Rest.Services
             }
             else
             {
-                connectionState = -1;
+                connectionState = (int)StatusCodes.CommunicationError;
             }
 
             return connectionState;
@@ -844,7 +845,7 @@ namespace Client.Communication.Rest.Services
             out List<ValueTypeStateful> values,
             out List<ErrorResultType> errorList)
         {
-            int connectionState = 0;
+            int connectionState = (int)StatusCodes.Good;
             values = new List<ValueTypeStateful>();
             errorList = new List<ErrorResultType>();
 
@@ -866,7 +867,7 @@ namespace Client.Communication.Rest.Services
                     Logger.Log(string.Format("ClientRestComModule - GetValue error: {0}, {1}", ex.Message, connectRef),
                         Category.Warn, Priority.High);
 
-                    connectionState = -1;
+                    connectionState = (int)StatusCodes.CommunicationError;
 
                 }
 
@@ -917,7 +918,7 @@ namespace Client.Communication.Rest.Services
             }
             else
             {
-                connectionState = -1;
+                connectionState = (int)StatusCodes.CommunicationError;
             }
 
             return connectionState;
@@ -940,7 +941,7 @@ namespace Client.Communication.Rest.Services
             List<ValueTypeStateless> writeItemList,
             out List<ResultType> resultList)
         {
-            int connectionState = 0;
+            int connectionState = (int)StatusCodes.Good;
 
             resultList = new List<ResultType>();
 
@@ -961,7 +962,7 @@ namespace Client.Communication.Rest.Services
                     Logger.Log(string.Format("ClientRestComModule - GetValue error: {0}, {1}", ex.Message, connectRef),
                         Category.Warn, Priority.High);
 
-                    connectionState = -1;
+                    connectionState = (int)StatusCodes.CommunicationError;
 
                 }
 
@@ -995,7 +996,7 @@ namespace Client.Communication.Rest.Services
             }
             else
             {
-                connectionState = -1;
+                connectionState = (int)StatusCodes.CommunicationError;
             }
 
             return connectionState;
@@ -1023,7 +1024,7 @@ namespace Client.Communication.Rest.Services
             out HistoryResponseStatusType statusResp,
             out HistoryRecordsType history)
         {
-            int connectionState = 0;
+            int connectionState = (int)StatusCodes.Good;
             statusResp = new HistoryResponseStatusType();
             history = new HistoryRecordsType();
 
@@ -1041,12 +1042,12 @@ namespace Client.Communication.Rest.Services
             }
             else
             {
-                return -3;
+                return (int)StatusCodes.InvalidParameter;
             }
 
             if (param.Id == null && param.MoreDataRef == null)
             {
-                return -3;
+                return (int)StatusCodes.InvalidParameter;
             }
 
             // Send history request with correct filter information and store history properties
@@ -1069,7 +1070,7 @@ namespace Client.Communication.Rest.Services
             {
                 Logger.Log(string.Format("ClientRestComModule - GetHistory error: {0}, {1}", ex.Message, connectRef),
                     Category.Warn, Priority.High);
-                connectionState = -1;
+                connectionState = (int)StatusCodes.CommunicationError;
             }
 
             if (response != null && response.Status != null)
@@ -1096,7 +1097,7 @@ namespace Client.Communication.Rest.Services
             }
             else
             {
-                connectionState = -1;
+                connectionState = (int)StatusCodes.CommunicationError;
             }
             return connectionState;
         }
@@ -1123,7 +1124,7 @@ namespace Client.Communication.Rest.Services
             out AlarmResponseStatusType statusResp,
             out List<AlarmEventsType> alarmList)
         {
-            int connectionState = 0;
+            int connectionState = (int)StatusCodes.Good;
             statusResp = new AlarmResponseStatusType();
             alarmList = new List<AlarmEventsType>();
 
@@ -1167,7 +1168,7 @@ namespace Client.Communication.Rest.Services
             {
                 Logger.Log(string.Format("ClientRestComModule - GetAlarmEvents error: {0}, {1}", ex.Message, connectRef),
                     Category.Warn, Priority.High);
-                connectionState = -1;
+                connectionState = (int)StatusCodes.CommunicationError;
             }
 
             if (response != null && response.Status != null)
@@ -1195,7 +1196,7 @@ namespace Client.Communication.Rest.Services
             }
             else
             {
-                connectionState = -1;
+                connectionState = (int)StatusCodes.CommunicationError;
             }
 
             return connectionState;
@@ -1223,7 +1224,7 @@ namespace Client.Communication.Rest.Services
             out AlarmResponseStatusType statusResp,
             out List<AlarmEventsType> alarmList)
         {
-            int connectionState = 0;
+            int connectionState = (int)StatusCodes.Good;
             statusResp = new AlarmResponseStatusType();
             alarmList = new List<AlarmEventsType>();
 
@@ -1260,7 +1261,7 @@ namespace Client.Communication.Rest.Services
             {
                 Logger.Log(string.Format("ClientRestComModule - GetUpdatedAlarmEvents error: {0}, {1}", ex.Message, connectRef),
                     Category.Warn, Priority.High);
-                connectionState = -1;
+                connectionState = (int)StatusCodes.CommunicationError;
             }
 
             if (response != null && response.Status != null)
@@ -1289,7 +1290,7 @@ namespace Client.Communication.Rest.Services
             }
             else
             {
-                connectionState = -1;
+                connectionState = (int)StatusCodes.CommunicationError;
             }
 
             return connectionState;
@@ -1310,7 +1311,7 @@ namespace Client.Communication.Rest.Services
             List<string> alarmItemIds,
             out List<ResultType> resultList)
         {
-            int connectionState = 0;
+            int connectionState = (int)StatusCodes.Good;
             resultList = new List<ResultType>();
 
             AcknowledgeAlarmEventsResponse response = new AcknowledgeAlarmEventsResponse();
@@ -1330,7 +1331,7 @@ namespace Client.Communication.Rest.Services
                 {
                     Logger.Log(string.Format("ClientRestComModule - AcknowledgeAlarmEvent error: {0}, {1}",
                         cex.Message, connectRef), Category.Warn, Priority.High);
-                    connectionState = -1;
+                    connectionState = (int)StatusCodes.CommunicationError;
                 }
 
                 if (svc_response != null)
@@ -1362,7 +1363,7 @@ namespace Client.Communication.Rest.Services
             }
             else
             {
-                connectionState = -1;
+                connectionState = (int)StatusCodes.CommunicationError;
             }
 
             return connectionState;
@@ -1379,7 +1380,7 @@ namespace Client.Communication.Rest.Services
             string connectRef,
             out List<string> types)
         {
-            int connectionState = 0;
+            int connectionState = (int)StatusCodes.Good;
             types = new List<string>();
 
             AlarmEventTypesResponse response = null;
@@ -1392,7 +1393,7 @@ namespace Client.Communication.Rest.Services
                 Logger.Log(string.Format("ClientRestComModule - GetAlarmEventTypes error: {0}, {1}", ex.Message, connectRef),
                     Category.Warn, Priority.High);
 
-                connectionState = -1;
+                connectionState = (int)StatusCodes.CommunicationError;
             }
 
             if (response != null)
@@ -1403,7 +1404,7 @@ namespace Client.Communication.Rest.Services
             {
                 Logger.Log(string.Format("ClientRestComModule - GetAlarmEventTypes error: response is null, {0}", connectRef),
                     Category.Warn, Priority.High);
-                connectionState = -1;
+                connectionState = (int)StatusCodes.CommunicationError;
             }
 
             return connectionState;

@@ -13,6 +13,7 @@ using CommonFunctions.Validation;
 
 using CommonTypes.DataExchange;
 using Client.Infrastructure.Services;
+using Client.Infrastructure.Constants;
 
 
 namespace Client.Communication.Soap.Services
@@ -63,20 +64,20 @@ namespace Client.Communication.Soap.Services
         public int GetAllConnectionReferences(out List<string> connectRefsList)
         {
             connectRefsList = new List<string>(_connectionList.Keys);
-            return 0;
+            return (int)StatusCodes.Good;
         }
 
 
         public int GetConnectionServerInfo(string connectRef, out EwsServerInfo server)
         {
             server = _connectionList[connectRef].Server;
-            return 0;
+            return (int)StatusCodes.Good;
         }
 
 
         public int CloseAllConnections()
         {
-            int connectionState = 0;
+            int connectionState = (int)StatusCodes.Good;
 
             foreach (var key in new List<string>(_connectionList.Keys))
             {
@@ -156,7 +157,7 @@ namespace Client.Communication.Soap.Services
                 if (server == null)
                 {
                     cf.Abort();
-                    return -4;
+                    return (int)StatusCodes.NoValidServerInformation;
                 }
 
                 connectRef = Guid.NewGuid().ToString();
@@ -182,7 +183,7 @@ namespace Client.Communication.Soap.Services
                 return ConnectErrorState(cex);
             }
 
-            return 0;
+            return (int)StatusCodes.Good;
         }
 
 
@@ -191,7 +192,7 @@ namespace Client.Communication.Soap.Services
             SoapConnection conn;
             if (!_connectionList.TryGetValue(connectRef, out conn))
             {
-                return -6;
+                return (int)StatusCodes.UnknownConnection;
             }
 
             _connectionList.Remove(connectRef);
@@ -206,7 +207,7 @@ namespace Client.Communication.Soap.Services
                 conn.Factory.Abort();
             }
 
-            return 0;
+            return (int)StatusCodes.Good;
         }
 
 
@@ -239,7 +240,7 @@ namespace Client.Communication.Soap.Services
             ContainerItemsResponse response = Call(connectRef, "GetContainerItems", client => client.GetContainerItems(containerIds));
             if (response == null)
             {
-                return -1;
+                return (int)StatusCodes.CommunicationError;
             }
 
             errorList = response.Errors ?? errorList;
@@ -267,7 +268,7 @@ namespace Client.Communication.Soap.Services
                 containerList.Add(container);
             }
 
-            return 0;
+            return (int)StatusCodes.Good;
         }
 
 
@@ -278,12 +279,12 @@ namespace Client.Communication.Soap.Services
             ItemsResponse response = Call(connectRef, "GetItems", client => client.GetItems(itemIds));
             if (response == null)
             {
-                return -1;
+                return (int)StatusCodes.CommunicationError;
             }
 
             itemList = response.Items ?? itemList;
             errorList = response.Errors ?? errorList;
-            return 0;
+            return (int)StatusCodes.Good;
         }
 
 
@@ -294,12 +295,12 @@ namespace Client.Communication.Soap.Services
             ValuesResponse response = Call(connectRef, "GetValues", client => client.GetValues(valueItemIds));
             if (response == null)
             {
-                return -1;
+                return (int)StatusCodes.CommunicationError;
             }
 
             values = response.Values ?? values;
             errorList = response.Errors ?? errorList;
-            return 0;
+            return (int)StatusCodes.Good;
         }
 
 
@@ -309,10 +310,10 @@ namespace Client.Communication.Soap.Services
             if (resultList == null)
             {
                 resultList = new List<ResultType>();
-                return -1;
+                return (int)StatusCodes.CommunicationError;
             }
 
-            return 0;
+            return (int)StatusCodes.Good;
         }
 
 
@@ -339,24 +340,24 @@ namespace Client.Communication.Soap.Services
             }
             else
             {
-                return -3;
+                return (int)StatusCodes.InvalidParameter;
             }
 
             if (param.Id == null && param.MoreDataRef == null)
             {
-                return -3;
+                return (int)StatusCodes.InvalidParameter;
             }
 
             HistoryResponse response = Call(connectRef, "GetHistory", client => client.GetHistory(param, filter));
             if (response == null || response.Status == null || response.Records == null)
             {
-                return -1;
+                return (int)StatusCodes.CommunicationError;
             }
 
             statusResp = response.Status;
             history = response.Records;
             history.List = history.List ?? new List<HistoryRecordType>();
-            return 0;
+            return (int)StatusCodes.Good;
         }
 
 
@@ -390,10 +391,10 @@ namespace Client.Communication.Soap.Services
             if (resultList == null || resultList.Count == 0)
             {
                 resultList = resultList ?? new List<ResultType>();
-                return -1;
+                return (int)StatusCodes.CommunicationError;
             }
 
-            return 0;
+            return (int)StatusCodes.Good;
         }
 
 
@@ -403,10 +404,10 @@ namespace Client.Communication.Soap.Services
             if (types == null)
             {
                 types = new List<string>();
-                return -1;
+                return (int)StatusCodes.CommunicationError;
             }
 
-            return 0;
+            return (int)StatusCodes.Good;
         }
 
         #endregion
@@ -462,15 +463,15 @@ namespace Client.Communication.Soap.Services
                 HttpWebResponse response = ex is WebException ? ((WebException)ex).Response as HttpWebResponse : null;
                 if (ex is MessageSecurityException || (response != null && response.StatusCode == HttpStatusCode.Unauthorized))
                 {
-                    return -8;
+                    return (int)StatusCodes.AuthenticationFailed;
                 }
                 if (response != null && response.StatusCode == HttpStatusCode.UnsupportedMediaType)
                 {
-                    return -9;
+                    return (int)StatusCodes.UnsupportedContentType;
                 }
             }
 
-            return -1;
+            return (int)StatusCodes.CommunicationError;
         }
 
         /// <summary>Calls the server of the connection; logs a failure and returns null</summary>
@@ -499,12 +500,12 @@ namespace Client.Communication.Soap.Services
             alarmList = new List<AlarmEventsType>();
             if (response == null || response.Status == null)
             {
-                return -1;
+                return (int)StatusCodes.CommunicationError;
             }
 
             statusResp = response.Status;
             alarmList = response.Alarms ?? alarmList;
-            return 0;
+            return (int)StatusCodes.Good;
         }
 
         #endregion

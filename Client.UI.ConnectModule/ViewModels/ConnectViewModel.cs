@@ -19,6 +19,7 @@ using CommonTypes;
 using System.Threading;
 using CommonTypes.DataExchange;
 using System.ServiceModel;
+using Client.Infrastructure.Constants;
 
 
 namespace Client.UI.ConnectModule.ViewModels
@@ -438,7 +439,7 @@ namespace Client.UI.ConnectModule.ViewModels
 
                 int status = this.Services.ConnectEx(endpoint, securityMode, bindingInfo, toleranceBehaviour, out connectRef);
                 Logger.Log(string.Format("ConnectEx - status: {0}, connectRef: {1}", StatusCode.GetStatusCodeString(status), connectRef), Category.Info, Priority.Medium);
-                if (status == 0 && connectRef != null)
+                if (status == (int)StatusCodes.Good && connectRef != null)
                 {
                     EwsServerInfo serverInfo;
 
@@ -457,7 +458,7 @@ namespace Client.UI.ConnectModule.ViewModels
                         rootList.Add(string.Empty);
                         status = this.Services.GetContainerItems(connectRef, rootList, out container, out errorList);
                         Logger.Log(string.Format("Case 1 - Get root container items, status: {0}, error list count: {1} container list count:{2}", StatusCode.GetStatusCodeString(status), errorList.Count, container.Count), Category.Info, Priority.Medium);
-                        if (status == 0 && container.Count == 1 && errorList.Count == 0)
+                        if (status == (int)StatusCodes.Good && container.Count == 1 && errorList.Count == 0)
                         {
                             root = container[0];
                         }
@@ -472,7 +473,7 @@ namespace Client.UI.ConnectModule.ViewModels
                         rootList.Add(doConnectParameters.Config.RootContainerId);
                         status = this.Services.GetContainerItems(connectRef, rootList, out container, out errorList);
                         Logger.Log(string.Format("Case 2 - Get root container items, status: {0}, error list count: {1} container list count:{2}", StatusCode.GetStatusCodeString(status), errorList.Count, container.Count), Category.Info, Priority.Medium);
-                        if (status == 0 && container.Count == 1 && errorList.Count == 0)
+                        if (status == (int)StatusCodes.Good && container.Count == 1 && errorList.Count == 0)
                         {
                             root = container[0];
                         }
@@ -498,12 +499,12 @@ namespace Client.UI.ConnectModule.ViewModels
                         ProfileName = logEndpoint
                     });
                 }
-                else if (status == -8)
+                else if (status == (int)StatusCodes.AuthenticationFailed)
                 {
                     error = new Tuple<string, string>("Could Not Connect", "Authentication has Failed.");
                     base.SendStatus(StatusEventType.Warning, "Authentication failed!");
                 }
-                else if (status == -9)
+                else if (status == (int)StatusCodes.UnsupportedContentType)
                 {
                     error = new Tuple<string, string>("Could Not Connect", "Unsupported content type. Please check message version.");
                     base.SendStatus(StatusEventType.Warning, "Connect failed! (Unsupported content type)");

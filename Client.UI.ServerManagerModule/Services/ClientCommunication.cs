@@ -4,6 +4,7 @@ using System.ComponentModel.Composition;
 using CommonTypes.DataExchange;
 using Client.Infrastructure.Services;
 using Microsoft.Practices.Prism.Logging;
+using Client.Infrastructure.Constants;
 
 
 namespace Client.UI.ServerManagerModule.Services
@@ -73,7 +74,7 @@ namespace Client.UI.ServerManagerModule.Services
         {
             _Logger.Log("ClientCommunication - GetAllConnectionReferences", Category.Info, Priority.Medium);
 
-            Int32 opRes = 0;
+            Int32 opRes = (int)StatusCodes.Good;
             List<string> list = new List<string>();
 
             if (_SoapServices != null)
@@ -82,7 +83,7 @@ namespace Client.UI.ServerManagerModule.Services
                 List<string> soapRefs = null;
                 opRes = _SoapServices.GetAllConnectionReferences(out soapRefs);
 
-                if (opRes == 0 && soapRefs != null)
+                if (opRes == (int)StatusCodes.Good && soapRefs != null)
                     list.AddRange(soapRefs);
             }
 
@@ -92,9 +93,9 @@ namespace Client.UI.ServerManagerModule.Services
                 List<string> restRefs = null;
                 Int32 restRes = _RestServices.GetAllConnectionReferences(out restRefs);
 
-                if (restRes == 0 && restRefs != null)
+                if (restRes == (int)StatusCodes.Good && restRefs != null)
                     list.AddRange(restRefs);
-                if (opRes == 0)
+                if (opRes == (int)StatusCodes.Good)
                     opRes = restRes;
             }
 
@@ -107,7 +108,7 @@ namespace Client.UI.ServerManagerModule.Services
         {
             _Logger.Log(String.Format("ClientCommunication - GetConnectionServerInfo: {0}",connectRef), Category.Info, Priority.Medium);
 
-            Int32 opRes = 0;
+            Int32 opRes = (int)StatusCodes.Good;
             EwsServerInfo serverInfo = null;
 
             switch (ConnectionProtocol(connectRef))
@@ -120,7 +121,7 @@ namespace Client.UI.ServerManagerModule.Services
                     break;
                 default:
                     _Logger.Log(String.Format("ClientCommunication - Wrong communication protocol: {0}", connectRef), Category.Info, Priority.Medium);
-                    opRes = -7;
+                    opRes = (int)StatusCodes.WrongProtocol;
                     break;
             }
 
@@ -132,7 +133,7 @@ namespace Client.UI.ServerManagerModule.Services
         public Int32 CloseAllConnections()
         {
             _Logger.Log("ClientCommunication - CloseAllConnections", Category.Info, Priority.Medium);
-            Int32 opRes = 0;
+            Int32 opRes = (int)StatusCodes.Good;
 
             if (_SoapServices != null)
             {
@@ -142,7 +143,7 @@ namespace Client.UI.ServerManagerModule.Services
             if (_SoapServices != null)
             {
                 Int32 restRes = _RestServices.CloseAllConnections();
-                if (opRes == 0)
+                if (opRes == (int)StatusCodes.Good)
                     opRes = restRes;
             }
 
@@ -155,7 +156,7 @@ namespace Client.UI.ServerManagerModule.Services
         public Int32 ConnectEx(string address, out string connectRef)
         {
             _Logger.Log(String.Format("ClientCommunication - ConnectEx3: {0}",address), Category.Info, Priority.Medium);
-            Int32 opRes = 0;
+            Int32 opRes = (int)StatusCodes.Good;
             string cRef = null;
             ProtocolType protocol = ProtocolType.SOAP;
 
@@ -165,7 +166,7 @@ namespace Client.UI.ServerManagerModule.Services
             {
                 opRes = _SoapServices.ConnectEx(address, out cRef);
 
-                if (opRes != 0)
+                if (opRes != (int)StatusCodes.Good)
                 {
                     // Try REST
                     opRes = _RestServices.ConnectEx(address, out cRef);
@@ -177,7 +178,7 @@ namespace Client.UI.ServerManagerModule.Services
 
             // If connect was successful, then save the type of
             // communication protocol made
-            if (opRes == 0 && !String.IsNullOrEmpty(connectRef))
+            if (opRes == (int)StatusCodes.Good && !String.IsNullOrEmpty(connectRef))
             {
                 _ConnectionProtocols.Add(connectRef, protocol);
             }
@@ -188,7 +189,7 @@ namespace Client.UI.ServerManagerModule.Services
         public Int32 ConnectEx(string address, EwsSecurity security, out string connectRef)
         {
             _Logger.Log(String.Format("ClientCommunication - ConnectEx2: {0}",address), Category.Info, Priority.Medium);
-            Int32 opRes = 0;
+            Int32 opRes = (int)StatusCodes.Good;
             string cRef = null;
             ProtocolType protocol = ProtocolType.SOAP;
 
@@ -198,7 +199,7 @@ namespace Client.UI.ServerManagerModule.Services
             {
                 opRes = _SoapServices.ConnectEx(address, security, out cRef);
 
-                if (opRes != 0)
+                if (opRes != (int)StatusCodes.Good)
                 {
                     // Try REST
                     opRes = _RestServices.ConnectEx(address, security, out cRef);
@@ -210,7 +211,7 @@ namespace Client.UI.ServerManagerModule.Services
 
             // If connect was successful, then save the type of
             // communication protocol made
-            if (opRes == 0 && !String.IsNullOrEmpty(connectRef))
+            if (opRes == (int)StatusCodes.Good && !String.IsNullOrEmpty(connectRef))
             {
                 _ConnectionProtocols.Add(connectRef, protocol);
             }
@@ -221,7 +222,7 @@ namespace Client.UI.ServerManagerModule.Services
         public Int32 ConnectEx(string address, EwsSecurity security, EwsBindingConfig config, out string connectRef)
         {
             _Logger.Log(String.Format("ClientCommunication - ConnectEx1: {0}",address), Category.Info, Priority.Medium);
-            Int32 opRes = 0;
+            Int32 opRes = (int)StatusCodes.Good;
             string cRef = null;
 
             switch (config.Protocol)
@@ -234,7 +235,7 @@ namespace Client.UI.ServerManagerModule.Services
                     break;
                 default:
                     _Logger.Log(String.Format("ClientCommunication - Wrong communication protocol: {0}",address), Category.Info, Priority.Medium);
-                    opRes = -7;
+                    opRes = (int)StatusCodes.WrongProtocol;
                     break;
             }
 
@@ -242,7 +243,7 @@ namespace Client.UI.ServerManagerModule.Services
 
             // If connect was successful, then save the type of
             // communication protocol made
-            if (opRes == 0 && !String.IsNullOrEmpty(connectRef))
+            if (opRes == (int)StatusCodes.Good && !String.IsNullOrEmpty(connectRef))
             {
                 _ConnectionProtocols.Add(connectRef, config.Protocol);
             }
@@ -254,7 +255,7 @@ namespace Client.UI.ServerManagerModule.Services
                                EwsContentTolerance tolerance, out string connectRef)
         {
             _Logger.Log(String.Format("ClientCommunication - ConnectEx0: {0}",address), Category.Info, Priority.Medium);
-            Int32 opRes = 0;
+            Int32 opRes = (int)StatusCodes.Good;
             string cRef = null;
 
             switch (config.Protocol)
@@ -267,7 +268,7 @@ namespace Client.UI.ServerManagerModule.Services
                     break;
                 default:
                     _Logger.Log(String.Format("ClientCommunication - Wrong communication protocol: {0}",address), Category.Info, Priority.Medium);
-                    opRes = -7;
+                    opRes = (int)StatusCodes.WrongProtocol;
                     break;
             }
 
@@ -275,7 +276,7 @@ namespace Client.UI.ServerManagerModule.Services
 
             // If connect was successful, then save the type of
             // communication protocol made
-            if (opRes == 0 && !String.IsNullOrEmpty(connectRef))
+            if (opRes == (int)StatusCodes.Good && !String.IsNullOrEmpty(connectRef))
             {
                 _ConnectionProtocols.Add(connectRef, config.Protocol);
             }
@@ -287,7 +288,7 @@ namespace Client.UI.ServerManagerModule.Services
         {
             _Logger.Log(String.Format("ClientCommunication - Disconnect: {0}",connectRef), Category.Info, Priority.Medium);
 
-            Int32 opRes = 0;
+            Int32 opRes = (int)StatusCodes.Good;
 
             switch (ConnectionProtocol(connectRef))
             {
@@ -299,11 +300,11 @@ namespace Client.UI.ServerManagerModule.Services
                     break;
                 default:
                     _Logger.Log(String.Format("ClientCommunication - Wrong communication protocol: {0}",connectRef), Category.Info, Priority.Medium);
-                    opRes = -7;
+                    opRes = (int)StatusCodes.WrongProtocol;
                     break;
             }
 
-            if (opRes == 0 && !String.IsNullOrEmpty(connectRef))
+            if (opRes == (int)StatusCodes.Good && !String.IsNullOrEmpty(connectRef))
             {
                 _ConnectionProtocols.Remove(connectRef);
             }
@@ -313,7 +314,7 @@ namespace Client.UI.ServerManagerModule.Services
 
         public Int32 GetWebServiceInformation(string connectRef, out EwsServerInfo info)
         {
-            Int32 opRes = 0;
+            Int32 opRes = (int)StatusCodes.Good;
             EwsServerInfo serverInfo = null;
 
             switch (ConnectionProtocol(connectRef))
@@ -326,7 +327,7 @@ namespace Client.UI.ServerManagerModule.Services
                     break;
                 default:
                     _Logger.Log(String.Format("ClientCommunication - Wrong communication protocol: {0}", connectRef), Category.Info, Priority.Medium);
-                    opRes = -7;
+                    opRes = (int)StatusCodes.WrongProtocol;
                     break;
             }
 
@@ -341,7 +342,7 @@ namespace Client.UI.ServerManagerModule.Services
 
         public Int32 GetContainerItems(string connectRef, List<string> containerIds, out List<ContainerItemType> containerList, out List<ErrorResultType> errorList)
         {
-            Int32 opRes = 0;
+            Int32 opRes = (int)StatusCodes.Good;
             List<ContainerItemType> items = null;
             List<ErrorResultType> errors = null;
 
@@ -355,7 +356,7 @@ namespace Client.UI.ServerManagerModule.Services
                     break;
                 default:
                     _Logger.Log(String.Format("ClientCommunication - Wrong communication protocol: {0}",connectRef), Category.Info, Priority.Medium);
-                    opRes = -7;
+                    opRes = (int)StatusCodes.WrongProtocol;
                     break;
             }
 
@@ -367,7 +368,7 @@ namespace Client.UI.ServerManagerModule.Services
 
         public Int32 GetItems(string connectRef, List<string> itemIds, out ArrayOfItemType itemList, out List<ErrorResultType> errorList)
         {
-            Int32 opRes = 0;
+            Int32 opRes = (int)StatusCodes.Good;
             ArrayOfItemType items = null;
             List<ErrorResultType> errors = null;
 
@@ -381,7 +382,7 @@ namespace Client.UI.ServerManagerModule.Services
                     break;
                 default:
                     _Logger.Log(String.Format("ClientCommunication - Wrong communication protocol: {0}",connectRef), Category.Info, Priority.Medium);
-                    opRes = -7;
+                    opRes = (int)StatusCodes.WrongProtocol;
                     break;
             }
 
@@ -393,7 +394,7 @@ namespace Client.UI.ServerManagerModule.Services
 
         public Int32 GetValues(string connectRef, List<string> valueItemIds, out List<ValueTypeStateful> values, out List<ErrorResultType> errorList)
         {
-            Int32 opRes = 0;
+            Int32 opRes = (int)StatusCodes.Good;
             List<ValueTypeStateful> vals = null;
             List<ErrorResultType> errors = null;
 
@@ -407,7 +408,7 @@ namespace Client.UI.ServerManagerModule.Services
                     break;
                 default:
                     _Logger.Log(String.Format("ClientCommunication - Wrong communication protocol: {0}",connectRef), Category.Info, Priority.Medium);
-                    opRes = -7;
+                    opRes = (int)StatusCodes.WrongProtocol;
                     break;
             }
 
@@ -419,7 +420,7 @@ namespace Client.UI.ServerManagerModule.Services
 
         public Int32 SetValue(string connectRef, List<ValueTypeStateless> writeItemList, out List<ResultType> resultList)
         {
-            Int32 opRes = 0;
+            Int32 opRes = (int)StatusCodes.Good;
             List<ResultType> results = null;
 
             switch (ConnectionProtocol(connectRef))
@@ -432,7 +433,7 @@ namespace Client.UI.ServerManagerModule.Services
                     break;
                 default:
                     _Logger.Log(String.Format("ClientCommunication - Wrong communication protocol: {0}",connectRef), Category.Info, Priority.Medium);
-                    opRes = -7;
+                    opRes = (int)StatusCodes.WrongProtocol;
                     break;
             }
 
@@ -443,7 +444,7 @@ namespace Client.UI.ServerManagerModule.Services
 
         public Int32 GetHistory(string connectRef, HistoryParameter param, HistoryFilter filter, out HistoryResponseStatusType statusResp, out HistoryRecordsType history)
         {
-            Int32 opRes = 0;
+            Int32 opRes = (int)StatusCodes.Good;
             HistoryResponseStatusType respStatus = null;
             HistoryRecordsType records = null;
 
@@ -457,7 +458,7 @@ namespace Client.UI.ServerManagerModule.Services
                     break;
                 default:
                     _Logger.Log(String.Format("ClientCommunication - Wrong communication protocol: {0}", connectRef), Category.Info, Priority.Medium);
-                    opRes = -7;
+                    opRes = (int)StatusCodes.WrongProtocol;
                     break;
             }
 
@@ -469,7 +470,7 @@ namespace Client.UI.ServerManagerModule.Services
 
         public Int32 GetAlarmEvents(string connectRef, AlarmEventsParameter param, AlarmEventsFilter filter, out AlarmResponseStatusType statusResp, out List<AlarmEventsType> alarmList)
         {
-            Int32 opRes = 0;
+            Int32 opRes = (int)StatusCodes.Good;
             AlarmResponseStatusType respStatus = null;
             List<AlarmEventsType> alarms = null;
 
@@ -483,7 +484,7 @@ namespace Client.UI.ServerManagerModule.Services
                     break;
                 default:
                     _Logger.Log(String.Format("ClientCommunication - Wrong communication protocol: {0}", connectRef), Category.Info, Priority.Medium);
-                    opRes = -7;
+                    opRes = (int)StatusCodes.WrongProtocol;
                     break;
             }
 
@@ -495,7 +496,7 @@ namespace Client.UI.ServerManagerModule.Services
 
         public Int32 GetUpdatedAlarmEvents(string connectRef, UpdatedAlarmEventsParameter param, AlarmEventsFilter filter, out AlarmResponseStatusType statusResp, out List<AlarmEventsType> alarmList)
         {
-            Int32 opRes = 0;
+            Int32 opRes = (int)StatusCodes.Good;
             AlarmResponseStatusType respStatus = null;
             List<AlarmEventsType> alarms = null;
 
@@ -509,7 +510,7 @@ namespace Client.UI.ServerManagerModule.Services
                     break;
                 default:
                     _Logger.Log(String.Format("ClientCommunication - Wrong communication protocol: {0}", connectRef), Category.Info, Priority.Medium);
-                    opRes = -7;
+                    opRes = (int)StatusCodes.WrongProtocol;
                     break;
             }
 
@@ -521,7 +522,7 @@ namespace Client.UI.ServerManagerModule.Services
 
         public Int32 AcknowledgeAlarmEvent(string connectRef, List<string> alarmItemIds, out List<ResultType> resultList)
         {
-            Int32 opRes = 0;
+            Int32 opRes = (int)StatusCodes.Good;
             List<ResultType> results = null;
 
             switch (ConnectionProtocol(connectRef))
@@ -534,7 +535,7 @@ namespace Client.UI.ServerManagerModule.Services
                     break;
                 default:
                     _Logger.Log(String.Format("ClientCommunication - Wrong communication protocol: {0}", connectRef), Category.Info, Priority.Medium);
-                    opRes = -7;
+                    opRes = (int)StatusCodes.WrongProtocol;
                     break;
             }
 
@@ -545,7 +546,7 @@ namespace Client.UI.ServerManagerModule.Services
 
         public Int32 GetAlarmEventTypes(string connectRef, out List<String> types)
         {
-            Int32 opRes = 0;
+            Int32 opRes = (int)StatusCodes.Good;
             List<String> results = null;
 
             switch (ConnectionProtocol(connectRef))
@@ -558,7 +559,7 @@ namespace Client.UI.ServerManagerModule.Services
                     break;
                 default:
                     _Logger.Log(String.Format("ClientCommunication - Wrong communication protocol: {0}", connectRef), Category.Info, Priority.Medium);
-                    opRes = -7;
+                    opRes = (int)StatusCodes.WrongProtocol;
                     break;
             }
 

@@ -9,6 +9,7 @@ using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.Prism.Regions;
+using Client.Infrastructure.Constants;
 
 namespace Client.UI.ServerManagerModule.ViewModels
 {
@@ -68,7 +69,7 @@ namespace Client.UI.ServerManagerModule.ViewModels
             int status = Services.GetContainerItems(_ServerID, new List<string> { (string)containerId ?? string.Empty }, out containers, out errors);
             Containers.Clear();
             ValueItems.Clear();
-            if (status != 0 || containers.Count != 1)
+            if (status != (int)StatusCodes.Good || containers.Count != 1)
             {
                 Logger.Log(string.Format("ServerInstance - Cannot read container {0}: {1}", containerId, StatusCode.GetStatusCodeString(status)), Category.Warn, Priority.High);
                 SendStatus(StatusEventType.Warning, string.Format("Cannot read container {0}", containerId));

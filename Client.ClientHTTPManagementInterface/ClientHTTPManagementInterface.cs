@@ -176,14 +176,14 @@ namespace Client.ClientHTTPManagementInterface
 					{
 						Logger.Log("ClientHTTPManagementInterface: Couldn't start a connection: " + ex.Message, Category.Exception, Priority.Low);
 						responseString += "INVALID PROFILE!";
-						response.StatusCode = 400;
+						response.StatusCode = (int)HttpStatusCode.BadRequest;
 					}
 
 
 					break;
 				default:
 					responseString += "404 - Not found";
-					response.StatusCode = 404;
+					response.StatusCode = (int)HttpStatusCode.NotFound;
 					break;
 			}
 

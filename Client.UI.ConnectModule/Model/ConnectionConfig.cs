@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Collections.ObjectModel;
 using System.ServiceModel.Channels;
 
+using CommonTypes;
 using CommonTypes.DataExchange;
 
 namespace Client.UI.ConnectModule.Model
@@ -35,7 +36,7 @@ namespace Client.UI.ConnectModule.Model
       {
         MessageVersionList.Add(ver.Key);
       }
-      SelectedMessageVersion = 1; // SOAP 1.2
+      SelectedMessageVersion = (int)MessageVersionType.MESSAGE_SOAP_1_2;
 
       ProtocolList = new ObservableCollection<string>();
             ProtocolList.Clear();
@@ -43,7 +44,7 @@ namespace Client.UI.ConnectModule.Model
             {
                 ProtocolList.Add(p.Key);
             }
-            SelectedProtocol = 0; // SOAP
+            SelectedProtocol = (int)ProtocolType.PROT_SOAP;
             IgnoreNamespace = false;
             NoStrictContentProcessing = false;
             NoCookiesAllowed = false;

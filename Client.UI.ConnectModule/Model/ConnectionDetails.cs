@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
 using System.Net;
+using CommonTypes;
 
 namespace Client.UI.ConnectModule.Model
 {
@@ -26,7 +27,7 @@ namespace Client.UI.ConnectModule.Model
             {
                 AuthenticationList.Add(authScheme.Key);
             }
-            SelectedAuthentication = 0;
+            SelectedAuthentication = (int)AuthType.AUTH_NONE;
 
             Endpoint = "";
             Username = "";
